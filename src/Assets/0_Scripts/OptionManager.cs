@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class OptionManager : MonoBehaviour
+{
+    public OptionManager()
+    {
+
+    }
+}

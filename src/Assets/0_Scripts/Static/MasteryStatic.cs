@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public static class MasteryStatic
+{
+    public static MasteryInfo GetInfo(this Mastery _mastery)
+    {
+        var info = MasteryManager.ins.masteries.Find(x => x.mastery == _mastery);
+
+        return info;
+    }
+}

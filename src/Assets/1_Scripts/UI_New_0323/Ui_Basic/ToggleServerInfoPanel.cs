@@ -1,0 +1,43 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ServerInfoPanel : MonoBehaviour
+{
+    public Text txt_info;
+
+    void Start()
+    {
+        StartCoroutine("IEnum_update");
+    }
+
+    IEnumerator IEnum_update()
+    {
+        string title = JLang.Get("접속현황 >>", "Status >>");
+
+
+        while (true)
+        {
+            if (PhotonNetwork.insideLobby)
+            {
+                string total = JLang.Get("총 접속자수 : ", "Player in Server : ") + PhotonNetwork.countOfPlayers;
+                string game = JLang.Get("게임중 플레이어 : ", "Player on Gaming : ") + PhotonNetwork.countOfPlayersInRooms;
+                string server = "Sever : " + PhotonHandler.BestRegionCodeInPreferences;
+
+                txt_info.text = title + "\n" + total + "\n" + game + "\n" + server;
+            }
+            else
+            {
+                txt_info.text = title + "\n" + JLang.Get("접속중지", "Disconnected");
+            }
+
+            yield return new WaitForSeconds(2f);
+        }
+    }
+
+    public void Toggle_changeServer(bool isOn)
+    {
+        PhotonNetwork.OverrideBestCloudServer(CloudRegionCode.us);
+    }
+}

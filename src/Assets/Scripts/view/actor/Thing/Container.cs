@@ -1,0 +1,7 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class Container : Interactable
+{
+	public List<SlotItemS> thingSs;
+}

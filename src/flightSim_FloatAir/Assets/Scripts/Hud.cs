@@ -1,0 +1,6 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Hud : MonoBehaviour {
+	public Text txt_speed;
+}

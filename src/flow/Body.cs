@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public abstract class Body : MonoBehaviour
+{
+    public virtual void UpdateInput()
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class SceneNode : MonoBehaviour
+{
+    [HideInInspector] public Transform tr;
+
+    void Awake() {
+        tr = transform;
+    }
+}
