@@ -37,7 +37,7 @@ public class UiMarkManager : FullInspector.BaseBehavior<FullInspector.FullSerial
 
     Canvas cv;
 
-    public void OnLocalCtrlSpawned(Camera _cam, float dist)
+    public void OnLocalCtrlSpawned(Camera _cam, float dist = 10)
     {
         cam = _cam;
         cv.worldCamera = _cam;

@@ -28,7 +28,7 @@ public class Turret : Destroyable {
             if (detector.target) {
 
                 switch (weapon.type) {
-                case Thing.Type.Gun:
+                case Thing.Type.Vulcan:
                     weapon.Use (ctrl, true, null, 0);
 
                     while (t < 2 && detector.target) {

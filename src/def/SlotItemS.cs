@@ -32,6 +32,24 @@ public class SlotItemS : ICloneable
         return MemberwiseClone();
     }
 
+    // 버튼 번호, 없으면 -1
+    public int GetBtnIdx()
+    {
+        ActorData data = datas.Get(ActorData.Type.BtnIdx);
+        return data != null ? (int)data.val : -1;
+    }
+
+    public void SetBtnIdx(int _btnIdx)
+    {
+        ActorData data = datas.Get(ActorData.Type.BtnIdx);
+        if (data == null)
+        {
+            data = new ActorData() { type = ActorData.Type.BtnIdx };
+            datas.Add(data);
+        }
+        data.val = _btnIdx;
+    }
+
     public void ApplyLvAndCondition()
     {
         price.l = lv;

@@ -44,7 +44,7 @@ public class SlotItem : Actor, ITradable, IUpgradable
 		return this;
 	}
 
-	public virtual SlotItem Use(Controllable _ctrl, bool _isOn, Actor _to = null, int _idx = 0)
+	public virtual SlotItem Use(Controllable _ctrl, bool _isOn = true, Actor _to = null, int _idx = 0)
 	{
 		return this;
 	}

@@ -339,6 +339,7 @@ public class PawnSimple2D : Pawn {
         }
     }
 
+    public int idx;
     public List<Skill> skills;
     [HideInInspector]
     public Rigidbody2D rg2d;

@@ -36,7 +36,6 @@ public class WeaponHuman : WeaponBase
 	public float offensePoint,defensePoint;
 	bool _isOndefense;
 	
-	[HideInInspector]
 	public bool isOnDefense{
 		get{
 			return _isOndefense;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using JLang;
+using static JLang;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 

@@ -62,7 +62,7 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
         }
     }
 
-    public void Show(Type _type, Pawn _other)
+    public void Show(Type _type, Pawn _other = null)
     {
         isOn = true;
         type = _type;
@@ -157,7 +157,7 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
                     uiSlotItems_player[i].gameObject.SetActive(!(uiSlotItems_player[i].slotItemS.p is Skill));
 
                 for (int i = 0; i < uiSlotLis.Count; i++)
-                    uiSlotLis[i].gameObject.SetActive(!(uiSlotLis[i].slot.type == Slot.Type.Passive || uiSlotLis[i].slot.type == Slot.Type.PassiveSkill));
+                    uiSlotLis[i].gameObject.SetActive(!(uiSlotLis[i].slot.type == Slot.Type.PassiveSkill || uiSlotLis[i].slot.type == Slot.Type.PassiveSkill));
                 r.sr_uiSlotLis.verticalNormalizedPosition = 1;
 
                 ToggleSubPopup(false, true, false, false, true, false, false);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Photon;
 
 public class UiPlayerLi : MonoBehaviour {
     

@@ -21,7 +21,7 @@ public class StatR {
 	public float i, f;
 }
 public enum StatRefType {
-	Base, Basic, Meat, Organ, Ability
+	Base, Basic, Meat, Organ, Ability, Default, Percent, PercentRatio, Mass
 }
 [Serializable]
 public class StatRef {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using JLang;
+using static JLang;
 
 [Serializable]
 public class Story {

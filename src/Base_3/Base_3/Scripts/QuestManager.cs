@@ -6,7 +6,7 @@ using MiniJSON_json;
 using Newtonsoft.Json;
 using UnityEngine.UI;
 using System;
-using JLang;
+using static JLang;
 
 public class QuestManager : BaseBehavior<FullInspector.FullSerializerSerializer> {
 

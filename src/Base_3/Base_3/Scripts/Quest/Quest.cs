@@ -1,7 +1,7 @@
 using UnityEngine;
 using FullInspector;
 using System.Collections.Generic;
-using JLang;
+using static JLang;
 
 public class Quest : BaseBehavior<FullInspector.FullSerializerSerializer> {
 

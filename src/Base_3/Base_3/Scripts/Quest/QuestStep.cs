@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using JLang;
+using static JLang;
 using UnityEngine;
 
 public abstract class QuestStep  {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using JLang;
+using static JLang;
 using System.Collections.Generic;
 
 public static class SimpleQuestStatic {

@@ -15,7 +15,7 @@ public class PawnHumanAi : BaseBehavior<FullSerializerSerializer>
     Transform tr;
     int spPointIdx;
     bool isSpForwardDir = true;
-    public Actor target;
+    public Controllable target;
     public Detector detector;
     Vector2 move = Vector2.zero;
 
@@ -37,7 +37,7 @@ public class PawnHumanAi : BaseBehavior<FullSerializerSerializer>
 
     public void OnTargetDetected(Actor _target)
     {
-        target = _target;
+        target = _target as Controllable;
     }
 
     public void OnTargetLost(Actor _target)

@@ -70,7 +70,7 @@ public class Interactable : BaseBehavior<FullSerializerSerializer>
 
 			if (isSingle) {
 				gameObject.layer = 0;
-				LeanTween.delayedCall (item.interctionT, delegate {
+				LeanTween.delayedCall (item.interctionT, () => {
 					gameObject.layer = 20;
 				});
 

@@ -22,7 +22,7 @@ public class Skill : SlotItem
 		return this;
 	}
 
-	public override SlotItem Use (Controllable _ctrl, bool _isOn, Actor _to = null, int _idx = 0)
+	public override SlotItem Use (Controllable _ctrl, bool _isOn = true, Actor _to = null, int _idx = 0)
 	{
 		if (!isCoolTimeEnd)
 			return this;

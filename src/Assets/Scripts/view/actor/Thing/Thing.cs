@@ -99,12 +99,12 @@ public class Thing : SlotItem
 		StartCoroutine ("IEnum_hold");
 	}
 
-    public virtual void OnAppliedAtBtn(Controllable _ctrl, int _btnIdx)
+    public virtual void OnAppliedAtBtn(Controllable _ctrl, int _btnIdx = 0)
     {
 
     }
 
-    public virtual void OnClearedFromBtn(Controllable _ctrl, int _btnIdx)
+    public virtual void OnClearedFromBtn(Controllable _ctrl, int _btnIdx = 0)
     {
 
     }

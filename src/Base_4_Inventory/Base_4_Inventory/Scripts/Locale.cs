@@ -1,0 +1,5 @@
+//언어
+public enum Locale {
+	En,
+	Ko
+}

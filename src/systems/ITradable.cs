@@ -1,0 +1,3 @@
+//사고팔 수 있는 것
+public interface ITradable {
+}

@@ -1,0 +1,3 @@
+//강화할 수 있는 것
+public interface IUpgradable {
+}
