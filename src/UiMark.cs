@@ -108,6 +108,7 @@ public class UiMark : MonoBehaviour
         camTr = cam.transform;
         localCtrl = GameManager.ins.localCtrl;
         mode = _mode;
+        isEnemy = _uiMarkCtrl.type == Type.Enemy;
         canvasTr = GetComponentInParent<Canvas>().transform;
         uiMarkCtrl = _uiMarkCtrl;
         markOffsetY = _uiMarkCtrl.markOffsetY;

@@ -48,9 +48,9 @@ public class DetectorDistAngRay : Detector
             if (t0_detecionLost < 0f)
             {
                 t0_detecionLost = t_detecionLost;
+                e_detectionLost.Invoke(target);
                 target = null;
                 lastDetectedActor = actor;
-                e_detectionLost.Invoke(target);
             }
         }
     }

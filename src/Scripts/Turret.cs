@@ -13,8 +13,10 @@ public class Turret : Destroyable {
     AiBase ai;
 
     void Start(){
+        weaponS.p = Resources.Load<SlotItem> (weaponS.path);
         weapon = Instantiate (weaponS.p) as WeaponBase;
         JMethod.AttachTo (weapon.gameObject, weaponRoot);
+        weapon.InitInstance (ctrl, weaponS);
 
         if (detector != null)
             detector.ToggleUpdate (true, this);

@@ -39,9 +39,9 @@ public class Turret2Axis : Controllable {
 
         weapon.InitInstance(this, weapon.s) ;
 
+		OnTargetDetectionLost (null);
         detector.ToggleUpdate (true, this);
 		angYSpawnHalf = angYSpawn * 0.5f;
-		OnTargetDetectionLost (null);
     }
 
 	void Update(){
@@ -95,15 +95,14 @@ public class Turret2Axis : Controllable {
 		base.OnHit(d);
 
 		// hit effect
-		if (d.from.isLocal) {
+		if (d.from && d.from.isLocal) {
 			uiMarkCtrl.uiMark.OnHit ();
 			CrossHair.ins.ShowHitMark ();
 		}
 
 		// damage & status
-		if (hp.c > 0) {
-			hp.c -= d.dmg;
-		} else {
+		hp.c -= d.dmg;
+		if (hp.c <= 0) {
 			print ("boom!");
 			Destroy (gameObject);
 		}

@@ -52,6 +52,13 @@ public class BodyHumanTps : Body
         handRikRoot = _handRikRoot;
         handLikRoot = _handLikRoot;
     }
+    void LateUpdate()
+    {
+        if (handRikRoot)
+        {
+            LateUpdateHandIks();
+        }
+    }
     public void LateUpdateHandIks()
     {
         ccdIk.solver.SetIKPosition(handRikRoot.position);

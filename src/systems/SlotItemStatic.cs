@@ -16,6 +16,7 @@ public static class SlotItemStatic
 		{
 			SlotItemS s = _slotItemSs[i];
 			s.p = Resources.Load<SlotItem>(s.path);
+			s.price.r = s.p.statRs.Find(x => x.t == StatType.Price);
 			s.owner = _owner;
 			if (Stage.ins.allowedThingTypes.Count == 0)
 			{

@@ -160,6 +160,7 @@ public class AndroidInAppPurchaseManager : SA.Common.Pattern.Singleton<AndroidIn
 	public bool IsConnected { get; private set; }
 	readonly HashSet<string> paidByTest = new HashSet<string>();
 
+	public void Connect() { Connect(null); } // the key then comes from the plug-in's settings asset
 	public void Connect(string base64EncodedPublicKey)
 	{
 		// the key only identifies the app to Google Play; it proves no payment

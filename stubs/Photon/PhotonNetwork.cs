@@ -15,6 +15,7 @@ public static class PhotonNetwork
 	static Room current;
 	static List<Room> rooms = new List<Room>();
 	static List<GameObject> spawned = new List<GameObject>();
+	static List<PhotonPlayer> others = new List<PhotonPlayer>();
 	static Dictionary<int, int> lastViewIds = new Dictionary<int, int>();
 	static int lastInstantiationId;
 	static float connectedAt, sinceSerialize;
@@ -165,6 +166,7 @@ public static class PhotonNetwork
 	{
 		if (current != null) current.playerCount = 0;
 		current = null;
+		others.Clear();
 		foreach (var g in spawned) if (g) UnityEngine.Object.Destroy(g);
 		spawned.Clear();
 	}
@@ -246,7 +248,17 @@ public static class PhotonNetwork
 		return true;
 	}
 
-	internal static PhotonPlayer FindPlayer(int id) { return id > 0 && id == player.ID && (inRoom || offline) ? player : null; }
+	internal static PhotonPlayer FindPlayer(int id) { return id > 0 && id == player.ID && (inRoom || offline) ? player : inRoom ? others.Find(p => p.ID == id) : null; }
+
+	// Host side (not PUN API): another client joins the current room, as the server would report it. Views it owns are
+	// not this client's (isMine false, owner found); RPCs sent to it reach no one here.
+	public static PhotonPlayer JoinRemotePlayer(string nickName)
+	{
+		var p = new PhotonPlayer(false, current.lastActor = Math.Max(current.lastActor, player.ID) + 1, nickName);
+		current.playerCount++;
+		others.Add(p);
+		return p;
+	}
 
 	// A PUN callback: queued now, delivered by name next frame to every active MonoBehaviour that declares it.
 	internal static void Callback(string name, object arg = null) { PluginQueue.Later(() => Send(name, arg)); }
@@ -269,7 +281,7 @@ public static class PhotonNetwork
 
 	internal static void ResetAll()
 	{
-		state = State.Disconnected; offline = false; current = null; rooms.Clear(); spawned.Clear(); lastViewIds.Clear();
+		state = State.Disconnected; offline = false; current = null; rooms.Clear(); spawned.Clear(); lastViewIds.Clear(); others.Clear();
 		lastInstantiationId = 0; connectedAt = 0f; sinceSerialize = 0f;
 		autoJoinLobby = true; sendRate = 20; sendRateOnSerialize = 10;
 		player = new PhotonPlayer(true, -1, "");

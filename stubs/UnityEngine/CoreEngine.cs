@@ -451,12 +451,13 @@ namespace UnityEngine
 
 		static void CopyFields(Component src, Component dst, Dictionary<object, object> map)
 		{
+			bool full = IsFullInspector(src.GetType());
 			for (var t = src.GetType(); t != null && !coreTypes.Contains(t); t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsNotSerialized && !f.IsInitOnly) f.SetValue(dst, CloneValue(f.GetValue(src), map));
+					if (!f.IsNotSerialized && !f.IsInitOnly) f.SetValue(dst, CloneValue(f.GetValue(src), map, full));
 		}
 
-		static object CloneValue(object v, Dictionary<object, object> map)
+		static object CloneValue(object v, Dictionary<object, object> map, bool full = false)
 		{
 			if (v == null || v is string || v is Delegate || v.GetType().IsPrimitive || v.GetType().IsEnum) return v;
 			if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
@@ -467,23 +468,24 @@ namespace UnityEngine
 			{
 				var a = Array.CreateInstance(type.GetElementType(), arr.Length);
 				map[v] = a;
-				for (int i = 0; i < arr.Length; i++) a.SetValue(CloneValue(arr.GetValue(i), map), i);
+				for (int i = 0; i < arr.Length; i++) a.SetValue(CloneValue(arr.GetValue(i), map, full), i);
 				return a;
 			}
 			if (type.IsGenericType && (v is IList || v is IDictionary))
 			{
 				var n = Activator.CreateInstance(type);
 				map[v] = n;
-				if (v is IList l) foreach (var x in l) ((IList)n).Add(CloneValue(x, map));
-				else foreach (DictionaryEntry e in (IDictionary)v) ((IDictionary)n)[CloneValue(e.Key, map)] = CloneValue(e.Value, map);
+				if (v is IList l) foreach (var x in l) ((IList)n).Add(CloneValue(x, map, full));
+				else foreach (DictionaryEntry e in (IDictionary)v) ((IDictionary)n)[CloneValue(e.Key, map, full)] = CloneValue(e.Value, map, full);
 				return n;
 			}
-			if (!type.IsSerializable || type.Assembly == typeof(object).Assembly) return v;
+			// FullInspector (BaseBehavior) serializes plain classes too, so its copies get their own graphs
+			if (!type.IsSerializable && !(full && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) || type.Assembly == typeof(object).Assembly) return v;
 			var copy = RuntimeHelpers.GetUninitializedObject(type);
 			map[v] = copy;
 			for (var t = type; t != null && t != typeof(object); t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					f.SetValue(copy, f.IsNotSerialized ? (f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null) : CloneValue(f.GetValue(v), map));
+					f.SetValue(copy, f.IsNotSerialized ? (f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null) : CloneValue(f.GetValue(v), map, full));
 			return copy;
 		}
 

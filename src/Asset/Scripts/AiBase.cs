@@ -9,7 +9,7 @@ public class AiBase : MonoBehaviour {
 
 	void Start () {
 		if(checkEnemy)
-            StartCoroutine("");
+            StartCoroutine("IEnum_checkEnemy");
 	}
 
 	IEnumerator IEnum_checkEnemy() {

@@ -40,6 +40,7 @@ public class WeaponVehicle : WeaponBase {
 
     public override SlotItem InitInstance(Controllable _owner, SlotItemS _s) {
         base.InitInstance (_owner, _s);
+        this.gameObject.SetActive (true);
         isLocalCtrl = _owner.IsLocal ();
 
         if (isLocalCtrl) {
@@ -53,7 +54,6 @@ public class WeaponVehicle : WeaponBase {
             if (heatCapa != null && _heatDelay != null)
                 StartCoroutine (IEnum_checkHeat (_heatDelay));
         }
-        this.gameObject.SetActive (true);
         return this;
     }
 

@@ -103,7 +103,7 @@ public class GameManager : MonoBehaviour
         localCtrl.faction = _faction;
 
         var player = localCtrl.pView.owner;
-        var hash = new Hashtable { { "factionIdx", (int)localCtrl.faction } };
+        var hash = new Hashtable { { "factionIdx", (int)localCtrl.faction }, { "kills", 0 }, { "deaths", 0 } };
         player.SetCustomProperties(hash);
 
         // Update its states

@@ -22,6 +22,8 @@ public class LobbyManager : MonoBehaviour
 
     void Start()
     {
+        foreach (var rideS in pawn_ridesShop.s.rideSs)
+            rideS.p = Resources.Load<Ride>(rideS.pName);
         ShowRides(pawn_ridesShop.s.rideSs);
     }
 
@@ -52,6 +54,7 @@ public class LobbyManager : MonoBehaviour
         if (rider == null)
         {
             selectedRide = Instantiate(rideS.p);
+            selectedRide.s.p = rideS.p;
             rides.Add(selectedRide);
 
             print("나의 라이드일 경우에 Userㅇ 등록");
@@ -108,6 +111,7 @@ public class LobbyManager : MonoBehaviour
             if (rider == null)
             {
                 selectedRide = Instantiate(pawn_ridesShop.s.rideSs[idx + 1].p);
+                selectedRide.s.p = pawn_ridesShop.s.rideSs[idx + 1].p;
                 rides.Add(selectedRide);
             }
             else
@@ -136,6 +140,7 @@ public class LobbyManager : MonoBehaviour
             if (rider == null)
             {
                 selectedRide = Instantiate(pawn_ridesShop.s.rideSs[idx - 1].p);
+                selectedRide.s.p = pawn_ridesShop.s.rideSs[idx - 1].p;
                 rides.Add(selectedRide);
             }
             else

@@ -150,12 +150,16 @@ public class PawnHuman : Pawn {
         if (pView.isMine) {
             if (isLocal) {
                 s = User.ins.s.pawns[0];
+                User.ins.pawn = this;
             }
             if (s.thingSs != null) {
                 SlotItemStatic.LinkPrefab(s.thingSs, this);
             }
             if (s.skillSs != null) {
                 SlotItemStatic.LinkPrefab(s.skillSs, this);
+                for (int i = 0; i < s.skillSs.Count; i++) {
+                    s.skillSs[i].stats = StatStatic.UpdateStatSs(s.skillSs[i].stats, s.skillSs[i].p.statRs);
+                }
             }
             if (s.questSs != null) {
                 SimpleQuestStatic.LinkPrefab(s.questSs);
@@ -195,6 +199,7 @@ public class PawnHuman : Pawn {
                 localInput.Activate(this, true);
                 UiMarkManager.ins.OnLocalCtrlSpawned(localInput.currentCam.cam);
                 UiShortCutManager.ins.InitAllShortcuts(this);
+                UiPlayer.ins.Init(this);
                 fpsCamRoot.gameObject.SetActive(true);
                 body.tr.SetParent(null);
                 anim.cullingMode = AnimatorCullingMode.AlwaysAnimate;
@@ -944,6 +949,7 @@ public class PawnHuman : Pawn {
     }
     [PunRPC]
     void Rpc_onDie(PhotonPlayer _attacker, Vector3 _force) {
+        state = State.Dead;
         body.OnDie();
         if (_attacker != null) {
             ChatManager.ins.AddMsg("! > ", _attacker.NickName + " killed " + s.name);

@@ -146,6 +146,7 @@ public class SceneControl : BaseBehavior<FullSerializerSerializer>
 				r.img_progressBar.fillAmount = loadSceneOperation.progress;
 				yield return null;
 			}
+			isSceneLoadComplete = true;
 		}
 
 		#endregion

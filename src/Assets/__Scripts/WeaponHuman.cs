@@ -196,7 +196,7 @@ public class WeaponHuman : WeaponBase
 		rg.useGravity = false;
 		rg.isKinematic = true;
 		if (tpsWeapon) {
-			tpsWeapon.GetComponentInChildren<Collider> ().enabled = false;
+			tpsWeapon.GetComponentInChildren<Collider> (true).enabled = false;
 		}
 		return this;
 	}
@@ -226,7 +226,7 @@ public class WeaponHuman : WeaponBase
 					skinRenderers [i].enabled = true;
 				}
 				fpsAnim.enabled = true;
-				tpsWeapon.GetComponentInChildren<Collider> ().enabled = false;
+				tpsWeapon.GetComponentInChildren<Collider> (true).enabled = false;
 				human.body.ToggleSkins (false);
 
 				if (fpsWeapon.parent != human.fpsMeshRoot) {
@@ -302,7 +302,7 @@ public class WeaponHuman : WeaponBase
 					s.owner.pView.RPC("Rpc_animCrossFade", PhotonTargets.All, "punch001_ready", 0.15f, 1);
 				} else {
 					s.owner.pView.RPC("Rpc_animCrossFade", PhotonTargets.All, "punch001_defense", 0.15f, 1);
-					_isOndefense = true;
+					isOnDefense = true;
 				}
 				break;
 			}
@@ -372,7 +372,7 @@ public class WeaponHuman : WeaponBase
 					s.owner.pView.RPC ("Rpc_animCrossFade", PhotonTargets.All, "melee001_ready", 0.15f, 1);
 				} else {
 					s.owner.pView.RPC ("Rpc_animCrossFade", PhotonTargets.All, "melee001_defence", 0.15f, 1);
-					_isOndefense = true;
+					isOnDefense = true;
 				}
 				
 				break;
@@ -386,7 +386,7 @@ public class WeaponHuman : WeaponBase
 					s.owner.pView.RPC ("Rpc_animCrossFade", PhotonTargets.All, "knife001_ready", 0.15f, 1);
 				} else {
 					s.owner.pView.RPC ("Rpc_animCrossFade", PhotonTargets.All, "knife001_defense", 0.15f, 1);
-					_isOndefense = true;
+					isOnDefense = true;
 				}
 				
 				break;
@@ -431,7 +431,7 @@ public class WeaponHuman : WeaponBase
 					s.owner.pView.RPC ("Rpc_animCrossFade", PhotonTargets.All, "punch001_idle", 0.15f, 1);
 					
 					human.pView.RPC ("Rpc_syncType", PhotonTargets.All, 0);
-					_isOndefense = false;
+					isOnDefense = false;
 				}
 				
 				break;
@@ -475,7 +475,7 @@ public class WeaponHuman : WeaponBase
 					s.owner.pView.RPC ("Rpc_animCrossFade", PhotonTargets.All, "melee001_fire", 0.15f, 1);
 				} else {
 					s.owner.pView.RPC ("Rpc_animCrossFade", PhotonTargets.All, "melee001_idle", 0.15f, 1);
-					_isOndefense = false;
+					isOnDefense = false;
 				}
 				
 				break;
@@ -489,7 +489,7 @@ public class WeaponHuman : WeaponBase
 					s.owner.pView.RPC ("Rpc_animCrossFade", PhotonTargets.All, "knife001_fire", 0.15f, 1);
 				} else {
 					s.owner.pView.RPC ("Rpc_animCrossFade", PhotonTargets.All, "knife001_idle", 0.15f, 1);
-					_isOndefense = false;
+					isOnDefense = false;
 				}
 				
 				break;
@@ -654,7 +654,7 @@ public class WeaponHuman : WeaponBase
 		fpsAnim.CrossFade ("reload", 0.02f);
 		aSource.PlayOneShot (ac_reload);
 		yield return new WaitForSeconds (reloadingDuration);
-		float _reloadingAmmoCnt = Mathf.Min (ammoQuantity.val, magCapa.c) - ammoInMag.val;
+		float _reloadingAmmoCnt = Mathf.Min (ammoQuantity.val, magCapa.c - ammoInMag.val);
 		ammoInMag.val += _reloadingAmmoCnt;
 		ammoQuantity.val -= _reloadingAmmoCnt;
 		isOnReload = false;

@@ -21,6 +21,9 @@ public class Destroyable : Actor, IDestroyable
     {
         base.Awake();
         hitEfCtrl = GetComponent<HitEffectCtrl>();
+        initHpR = 1f / _hp.c;
+        destroySpan = 1f / destroyedGos.Length;
+        lastDestroyedGoIdx = destroyedGos.Length - 1;
     }
     IEnumerator IEnum_burstDebris()
     {
@@ -53,7 +56,7 @@ public class Destroyable : Actor, IDestroyable
             return;
         }
         _hp.c -= d.dmg;
-        if (d.from.IsLocal())
+        if (d.from != null && d.from.IsLocal())
         {
             CrossHair.ins.ShowHitMark();
         }

@@ -50,6 +50,7 @@ public class App : MonoBehaviour {
 
         AndroidInAppPurchaseManager.ActionBillingSetupFinished += OnBillingConnected;
         AndroidInAppPurchaseManager.ActionProductPurchased += OnProductPurchased;
+        AndroidInAppPurchaseManager.Client.Connect();
     }
 
     //////////////////////////////////////////////////////////////////////////////////////////////////////////////////////////////////////////

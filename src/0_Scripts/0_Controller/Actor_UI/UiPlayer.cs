@@ -274,9 +274,9 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
         {
             if (!droppedUSI.slotItemS.p.canDragUSI) return false;
 
-            if (otherPawn)
+            if (otherPawn && droppedUSI.uiSlot == uiSlots[2000])
             {
-                TryTransaction(otherPawn, _ctrl as Pawn, droppedUSI);
+                return TryTransaction(otherPawn, _ctrl as Pawn, droppedUSI);
             }
             else
             {
@@ -448,6 +448,7 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
                     _buyer.s.gold -= price;
                     _seller.s.gold += price;
                     slotItemS.uiSlotIdx = 1000;
+                    slotItemS.owner = _buyer;
                     r.txt_playerGold.text = _buyer.s.gold.ToString("N0") + "G";
                     r.txt_othersGold.text = otherPawn.s.gold.ToString("N0") + "G";
 
@@ -475,13 +476,14 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
             string PopupText_kr = price.ToString("N0") + "G에 판매합니다. 계속 진행하시겠습니다.";
             Jui.ins.ShowPopupYesNo(JLang.Get(PopupText_eng, PopupText_kr), () =>
             {
-                _seller.slots[slotItemS.uiSlotIdx].slotItem = null;                
+                if (slotItemS.uiSlotIdx < _seller.slots.Count) _seller.slots[slotItemS.uiSlotIdx].slotItem = null;                
                 print("c");
                 UiShortCutManager.ins.UpdateAllShortcusts();
                 _seller.s.thingSs.Remove(_uiSlotItem.slotItemS);
                 _buyer.s.thingSs.Add(_uiSlotItem.slotItemS);
                 _seller.s.gold += price;
                 slotItemS.uiSlotIdx = 2000;
+                slotItemS.owner = _buyer;
                 r.txt_playerGold.text = _seller.s.gold.ToString("N0") + "G";
                 r.txt_othersGold.text = otherPawn.s.gold.ToString("N0") + "G";
 
@@ -507,7 +509,7 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
         var data = selectedSlotItmeS.p.GetUpgradePrice(selectedSlotItmeS.lv);
         if (HasEnoughMoney(data))
         {
-            var msg = JLang.Get("Do you want to buy it?","이 아이템을 업그레이드하겠습니까?") + "\n" + data + "G";
+            var msg = JLang.Get("Do you want to upgrade it?","이 아이템을 업그레이드하겠습니까?") + "\n" + data + "G";
             Jui.ins.ShowPopupYesNo(msg, () => 
             {
                 print("upgrade!");

@@ -69,7 +69,7 @@ public class Ride : Controllable {
             localInput.currentCam.camRoot.gameObject.SetActive(false);
             rg.isKinematic = true;
 
-            this.rider.localInput.Activate(this);
+            this.rider.localInput.Activate(this.rider);
         }
 
         this.rider = null;
@@ -90,7 +90,7 @@ public class Ride : Controllable {
                 if(ActorStatic.Get(tmpSiS.datas, ActorData.Type.BtnIdx) != null) {
                     ActorStatic.Get(tmpSiS.datas, ActorData.Type.BtnIdx).val = ActorStatic.Get(siS.datas, ActorData.Type.BtnIdx).val;
                 }
-                siS = tmpSiS;
+                s.thingSs[s.thingSs.IndexOf(siS)] = tmpSiS;
 
             } else {
                 s.thingSs.Add(si.s.Clone() as SlotItemS);

@@ -31,7 +31,7 @@ public class RideHovercraftSpider : Pawn {
 
     }
 
-    public void ApplyInput(Vector2 move, Vector2 look, float deltaT) {
+    public override void ApplyInput(Vector2 move, Vector2 look, float deltaT) {
         /// * Hover. */
         Vector3 tmpNormal = Vector3.zero;
         float hitPointNum = 0;

@@ -179,6 +179,7 @@ public class PawnSelector : MonoBehaviour
         txt_pawnName.text = JLang.ToStr(ctrlToBeShow.fullName);
         txt_pawnDescription.text = JLang.ToStr(ctrlToBeShow.description);
 
+        ctrlToBeShow.s.statSs = StatStatic.UpdateStatSs(ctrlToBeShow.s.statSs, ctrlToBeShow.statRs);
         string desText = "\n";
         for (int i = 0; i < ctrlToBeShow.s.statSs.Count; i++)
         {

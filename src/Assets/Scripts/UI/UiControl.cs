@@ -78,8 +78,8 @@ public class UiControl : MonoBehaviour
 
     public virtual void Init(Controllable _ctrl)
     {
-        gameObject.SetActive(true);
         ctrl = _ctrl;
+        gameObject.SetActive(true);
 
         if (checkInteractable)
             StartCoroutine("IEnum_checkInteractable");
@@ -107,7 +107,7 @@ public class UiControl : MonoBehaviour
     {
         StopBuffEffect();
 
-        if (checkInteractable)
+        if (checkInteractable && ctrl)
             StartCoroutine("IEnum_checkInteractable");
     }
 

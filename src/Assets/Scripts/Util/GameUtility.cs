@@ -27,7 +27,7 @@ public class GameUtility : BaseBehavior<FullSerializerSerializer>
     [InspectorButton]
     void UpdateThings()
     {
-        pawn.s.thingSs.Clear();
+        pawn.s.thingSs.RemoveAll( x => !thingss[0].Exists( si => si.name == x.path ) );
 
         UpdateSiSs( thingss[0], pawn.s.thingSs );
     }

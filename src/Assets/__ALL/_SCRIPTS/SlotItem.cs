@@ -78,6 +78,7 @@ public class SlotItemManager : FullInspector.BaseBehavior<FullInspector.FullSeri
 		{Slot.Type.ActiveSkill, new SlotTypeInfo("Active Skill", "액티브스킬", true)},
 		{Slot.Type.PassiveSkill, new SlotTypeInfo("Passive Skill", "패시브스킬", false)},
 		{Slot.Type.Consumable, new SlotTypeInfo("Consumalbe", "소모품", true)},
+		{Slot.Type.Ammo, new SlotTypeInfo("Ammo", "탄약", false)},
 		{Slot.Type.Utility, new SlotTypeInfo("Utility", "유틸리티", false)}
 	};
 }

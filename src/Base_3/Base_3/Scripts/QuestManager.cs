@@ -64,7 +64,7 @@ public class QuestManager : BaseBehavior<FullInspector.FullSerializerSerializer>
 		else {
 			print( "stage quest 아님" );
 			for( int i = 0; i < quests.Count; i++ ) {
-				var questS = pawn.s.questSs.Find( x=>x.id == quests[i].id );
+				questS = pawn.s.questSs.Find( x=>x.id == quests[i].id );
 				questCaster = GameObject.Find( quests[i].info.casterName ).GetComponent<Interactable>();
 
 				if( questS != null  ) {

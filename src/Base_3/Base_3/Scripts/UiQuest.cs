@@ -78,6 +78,7 @@ public class UiQuest : MonoBehaviour {
 			_pawn.s.questSs.Remove( oldQuestS );
 		}
 		_pawn.s.questSs.Insert( 0, questS );
+		QuestManager.ins.questS = questS;
 
 		// 퀘스트를 준 액터는 이제 진행중 대사와 마크.
 		if( _itr != null ) {
@@ -199,7 +200,6 @@ public class UiQuest : MonoBehaviour {
 
 		var qm = QuestManager.ins;
 		qm.quest = quest;
-		qm.questS = questS;
 		qm.kills = null;
 		qm.gathers = null;
 

@@ -189,7 +189,7 @@ public static class StatStatic {
 					foreach( KeyValuePair<StatType, float> pair in mastInfo.weight ) {
 						var stat = _stats.Get( pair.Key );
 						if( stat != null ) {
-							stat.m *= (int)pair.Value;
+							stat.m = (int)( stat.m * pair.Value );
 							switch( pair.Key ) {
 								case StatType.Condition:
 								case StatType.Hp:

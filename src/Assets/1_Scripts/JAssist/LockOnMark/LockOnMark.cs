@@ -74,6 +74,7 @@ public class LockOnMark : MonoBehaviour
     {
         LeanTween.cancel(gameObject);
         state = State.Deactivated;
+        lockedOnActor = null;
         line_circle.SetWidth(.1f);
         line_lockOn.SetWidth(.15f);
         line_circle.SetColor(new Color(0, 1, 0, 0.3f));

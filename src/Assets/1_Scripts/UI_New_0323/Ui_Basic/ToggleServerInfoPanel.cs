@@ -14,22 +14,22 @@ public class ServerInfoPanel : MonoBehaviour
 
     IEnumerator IEnum_update()
     {
-        string title = JLang.Get("접속현황 >>", "Status >>");
+        string title = JLang.Get("Status >>", "접속현황 >>");
 
 
         while (true)
         {
             if (PhotonNetwork.insideLobby)
             {
-                string total = JLang.Get("총 접속자수 : ", "Player in Server : ") + PhotonNetwork.countOfPlayers;
-                string game = JLang.Get("게임중 플레이어 : ", "Player on Gaming : ") + PhotonNetwork.countOfPlayersInRooms;
+                string total = JLang.Get("Player in Server : ", "총 접속자수 : ") + PhotonNetwork.countOfPlayers;
+                string game = JLang.Get("Player on Gaming : ", "게임중 플레이어 : ") + PhotonNetwork.countOfPlayersInRooms;
                 string server = "Sever : " + PhotonHandler.BestRegionCodeInPreferences;
 
                 txt_info.text = title + "\n" + total + "\n" + game + "\n" + server;
             }
             else
             {
-                txt_info.text = title + "\n" + JLang.Get("접속중지", "Disconnected");
+                txt_info.text = title + "\n" + JLang.Get("Disconnected", "접속중지");
             }
 
             yield return new WaitForSeconds(2f);

@@ -38,7 +38,7 @@ public class RideHovercraft : Pawn {
 
     }
 
-    public void ApplyInput(Vector2 move, Vector2 look, float deltaT) {
+    public override void ApplyInput(Vector2 move, Vector2 look, float deltaT) {
         moveInput = move;
 
         relVel = tr.InverseTransformVector(rg.velocity);

@@ -104,7 +104,7 @@ public class Controllable : Actor, IDestroyable {
     
     public virtual SlotItem ToggleBtnSlotItem(int _idx, bool _isOn, Actor _targetActor = null, int optIdx = 0) {
         if (btnThings[_idx] != null)
-            return btnThings[_idx].Use(null, _isOn);
+            return btnThings[_idx].Use(this, _isOn, _targetActor, optIdx);
         else
             return null;
     }

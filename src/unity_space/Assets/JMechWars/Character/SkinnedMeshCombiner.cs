@@ -87,15 +87,14 @@ public class SkinnedMeshCombiner : MonoBehaviour
         int zInt = 0;
         for (var i = 0; i < uv.Length; i++)
         {
-            uv[i].x = Mathf.Lerp(uvs[uInt].xMin, uvs[uInt].xMax, uv1[i].x);
-            uv[i].y = Mathf.Lerp(uvs[uInt].yMin, uvs[uInt].yMax, uv1[i].y);
-
             if (i >= meshIndices[uInt] + zInt)
             {
                 zInt += meshIndices[uInt];
                 uInt += 1;
 
             }
+            uv[i].x = Mathf.Lerp(uvs[uInt].xMin, uvs[uInt].xMax, uv1[i].x);
+            uv[i].y = Mathf.Lerp(uvs[uInt].yMin, uvs[uInt].yMax, uv1[i].y);
         }
 
         Material newMat = new Material(Shader.Find("Diffuse"));

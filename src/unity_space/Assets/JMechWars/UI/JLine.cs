@@ -57,6 +57,7 @@ public class JLine_circle : JLine
         ThetaScale = 1f / posCnt;
         Size = (int)((1f / ThetaScale) + 1f);
 
+        lr.positionCount = Size + 1;
         lr.SetPositions(new Vector3[Size + 1]);
         for (int i = 0; i < Size + 1; i++)
         {
@@ -87,6 +88,7 @@ public class JLine_triangle : JLine
     {
         MakeLr("triangle", _width, _color, _root);
 
+        lr.positionCount = 5;
         lr.SetPositions(new Vector3[5]);
         float x2 = _length * Mathf.Cos(Mathf.PI / 6);
         float y2 = _length * Mathf.Cos(Mathf.PI / 3);

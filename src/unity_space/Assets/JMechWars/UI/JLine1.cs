@@ -28,6 +28,7 @@ public class JLine1 : MonoBehaviour {
         Size = (int)((1f / ThetaScale) + 1f);
         radius = 270;
 
+        lr.positionCount = Size + 1;
         lr.SetPositions(new Vector3[Size + 1]);
         for (int i = 0; i < Size + 1; i++)
         {
@@ -56,6 +57,7 @@ public class JLine1 : MonoBehaviour {
 
     public void MakeRect(Vector3 min, Vector3 max)
     {
+        lr.positionCount = 5;
         lr.SetPositions(new Vector3[5]);
         lr.SetPosition(0, min);
         lr.SetPosition(1, new Vector3(min.x, max.y, min.z));
@@ -79,6 +81,7 @@ public class JLine1 : MonoBehaviour {
         lr.transform.parent = _root;
         lr.transform.localPosition = Vector3.zero;
 
+        lr.positionCount = 5;
         lr.SetPositions(new Vector3[5]);
         float x2 = _length * Mathf.Cos(Mathf.PI / 6);
         float y2 = _length * Mathf.Cos(Mathf.PI / 3);

@@ -93,6 +93,7 @@ public class Pawn : Controllable
 		if (pView) {
 			if (isLocal) {
 				s = User.ins.s.pawns[0];
+				User.ins.pawn = this;
 			}
 			JMethod.ChangeTagsRecursively(tr, s.faction.ToString());
 		}

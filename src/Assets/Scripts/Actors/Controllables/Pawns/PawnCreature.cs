@@ -10,7 +10,7 @@ public class PawnCreature : Pawn {
     public override void OnHit(DmgInfo d) {
         base.OnHit(d);
 
-        if (d.from.isLocal) {
+        if (d.from != null && d.from.isLocal) {
             QuestManager.ins.OnActorKilled(this, d.from);
         }
 

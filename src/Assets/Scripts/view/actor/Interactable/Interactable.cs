@@ -28,14 +28,13 @@ public class Interactable : BaseBehavior<FullSerializerSerializer>
 		rg = GetComponent<Rigidbody> ();
 		actor = GetComponent<Actor> ();
 
+		titles = new List<string> ();
+		isEnableds = new List<bool> ();
+		acts = new List<UnityEngine.Events.UnityAction> ();
 		if (interactions != null && interactions.Count > 0) {
 			Renderer renderer = GetComponent<Renderer> ();
 			if (renderer && !renderers.Contains (renderer))
 				renderers.Add (renderer);
-
-			titles = new List<string> ();
-			isEnableds = new List<bool> ();
-			acts = new List<UnityEngine.Events.UnityAction> ();
 		}
 	}
 
@@ -95,8 +94,9 @@ public class Interactable : BaseBehavior<FullSerializerSerializer>
 			Jui.ins.Show_selectPopup ("???", titles, isEnableds, acts);
 	}
 
-	public virtual IEnumerator IEnum_hold ()
+	public virtual IEnumerator IEnum_hold (Controllable _ctrl)
 	{
+		ctrl = _ctrl;
 		rg.isKinematic = true;
 		GetComponent<Collider> ().isTrigger = true;
 

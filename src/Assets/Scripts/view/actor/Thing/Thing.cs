@@ -43,7 +43,8 @@ public class Thing : SlotItem
 
 	public override float GetRepairPrice (int lv)
 	{
-		return Mathf.Lerp (GetBuyPrice (lv), 0, con.c) * .8f;
+		if (con == null) return base.GetRepairPrice (lv);
+		return Mathf.Lerp (GetBuyPrice (lv), 0, con.c / con.m) * .8f;
 	}
 	public override SlotItem Use (Controllable _ctrl, bool _isOn, Actor _to = null, int _idx = 0)
 	{
@@ -96,7 +97,8 @@ public class Thing : SlotItem
 
 	public virtual void Hold ()
 	{
-		StartCoroutine ("IEnum_hold");
+		Interactable itr = GetComponent<Interactable> ();
+		itr.StartCoroutine (itr.IEnum_hold (s.owner));
 	}
 
     public virtual void OnAppliedAtBtn(Controllable _ctrl, int _btnIdx = 0)

@@ -77,9 +77,9 @@ public class WeaponBase : Thing
         }
         else
         {
-            if (ammoS != null)
+            if (ammo != null)
             {
-                if (ammoS.path != null)
+                if (ammo.s.path != null)
                 {
                     p_shot = ((Ammo)ResourceManager.ins.slotItems.Find(x => x.name == ammo.s.path)).p_shot;
                 }

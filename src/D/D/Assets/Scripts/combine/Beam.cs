@@ -28,8 +28,8 @@ public class Beam : Shot {
     IEnumerator IEnum_init(DmgInfo_Beam d) {
         isBeamOn = true;
         line.SetPositions(new Vector3[]{d.fireRoot.position, d.fireRoot.position + d.fireRoot.forward * range});
-        float w = 0;
-        Color c = new Color (1, 1, 1, 0);
+        float w = width;
+        Color c = new Color (1, 1, 1, 1);
 
         float t = 0f;
         while (t < 1f) {

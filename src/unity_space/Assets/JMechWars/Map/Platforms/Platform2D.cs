@@ -36,7 +36,7 @@ public class Platform2D : MonoBehaviour
         if (slUser)
         {
             if (isInverse)
-                t = ((-GameManager.ins.photonT) * intervalR) % 1;
+                t = Mathf.Repeat((-GameManager.ins.photonT) * intervalR, 1);
             else
                 t = ((GameManager.ins.photonT) * intervalR) % 1;
 
