@@ -15,7 +15,7 @@ namespace Host
 		}
 
 		/// <summary>The stage scene: the HUD ("Canvas_master", its button opening the character window), an EventSystem,
-		/// the scene's Stage (GameManager swaps in the "_stageGo"), ChatManager, UiPlayerList, App, FactionManager and
+		/// the scene's Stage (GameManager swaps in the "_stageGo"), ChatManager, UiQuest, UiPlayerList, App, FactionManager and
 		/// the GameManager.</summary>
 		public static void StageScene(string stagePath, Stage.Mode mode)
 		{
@@ -25,6 +25,7 @@ namespace Host
 			Go("EventSystem").AddComponent<EventSystem>();
 			MatchStage(Go("Stage"), mode).path = stagePath;
 			Chat(canvas);
+			UiQuest(canvas);
 			PlayerList(canvas);
 			App(null);
 			Factions(null);

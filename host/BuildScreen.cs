@@ -8,10 +8,12 @@ namespace Host
 {
 	public static partial class Build
 	{
-		/// <summary>Clicks (Build.Click) the first active, interactable Button whose GameObject is named name.</summary>
+		static bool Clickable(Selectable s) { return (s is Button || s is Toggle) && s.IsInteractable(); }
+
+		/// <summary>Clicks (Build.Click) the first active, interactable button or toggle whose GameObject is named name.</summary>
 		public static bool Press(string name)
 		{
-			var b = Object.FindObjectsOfType<Button>().FirstOrDefault(x => x.name == name && x.IsInteractable());
+			var b = Object.FindObjectsOfType<Selectable>().FirstOrDefault(x => x.name == name && Clickable(x));
 			if (b == null) return false;
 			Click(b.gameObject);
 			return true;
@@ -28,7 +30,7 @@ namespace Host
 				if (i < 0) panels.Add((panel, new List<string> { item })); else panels[i].items.Add(item);
 			}
 			foreach (var o in Object.FindObjectsOfType<Component>())
-				if (o is Button b && b.IsInteractable()) Add(b.transform.parent ?? b.transform, "[" + b.name + "]");
+				if (o is Selectable b && Clickable(b)) Add(b.transform.parent ?? b.transform, "[" + b.name + "]");
 				else if (o is Text t && t.text != "" && t.GetComponentInParent<Button>() == null) Add(t.transform.parent ?? t.transform, "\"" + t.text.Replace("\n", " / ") + "\"");
 			var actors = Object.FindObjectsOfType<Controllable>().Select(c => c.name + " at " + c.transform.position).ToList();
 			if (actors.Count > 0) panels.Add((null, actors));

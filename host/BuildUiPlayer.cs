@@ -25,6 +25,7 @@ namespace Host
 			r.root = Ui("root", go.transform);
 			var root = r.root.transform;
 			r.closeBtn = Button("closeBtn", go.transform).gameObject;
+			r.closeBtn.SetActive(false);
 
 			r.root_craft = Ui("root_craft", root);
 			var craft = r.root_craft.AddComponent<UiCraft>();
