@@ -72,12 +72,8 @@ namespace UnityEngine
 		}
 	}
 
-	// Wheels are ray-based in Unity and are not hit by queries; this one only holds its settings.
-	public class WheelCollider : Collider
-	{
-		public float radius = 0.5f, suspensionDistance = 0.3f, mass = 20f, motorTorque, brakeTorque, steerAngle;
-		public Vector3 center;
-	}
+	// Wheels are ray-based in Unity and are not hit by queries; src/ only holds references to them.
+	public class WheelCollider : Collider { }
 
 	// A world-space shape: an oriented box (c, unit axes u0..u2, half extents e) or a capsule (segment a-b, radius r; a sphere when a == b).
 	internal struct PhysShape

@@ -1,34 +1,25 @@
 // Stand-in for UnityEngine.AI.NavMesh, NavMeshPath, NavMeshHit (Unity 5.x), headless: no baked mesh, so every point is on it and paths are straight.
 namespace UnityEngine.AI
 {
-	public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
-
 	public class NavMeshPath
 	{
 		public Vector3[] corners { get; internal set; } = new Vector3[0];
-		public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-		public void ClearCorners() { corners = new Vector3[0]; status = NavMeshPathStatus.PathInvalid; }
 	}
 
 	public struct NavMeshHit
 	{
 		public Vector3 position { get; set; }
-		public Vector3 normal { get; set; }
-		public float distance { get; set; }
-		public int mask { get; set; }
-		public bool hit { get; set; }
 	}
 
 	public static class NavMesh
 	{
-		public const int AllAreas = -1;
 		public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
 		{
-			path.corners = new[] { sourcePosition, targetPosition }; path.status = NavMeshPathStatus.PathComplete; return true;
+			path.corners = new[] { sourcePosition, targetPosition }; return true;
 		}
 		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
 		{
-			hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, distance = 0f, mask = areaMask, hit = true }; return true;
+			hit = new NavMeshHit { position = sourcePosition }; return true;
 		}
 	}
 }

@@ -118,12 +118,6 @@ namespace UnityEngine
 
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Cast(origin, 0f, direction, distance, layerMask);
 		public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Cast(origin, radius, direction, distance, layerMask);
-		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-		{
-			var cols = Colliders(layerMask, out var sh);
-			for (int i = 0; i < cols.Count; i++) if ((sh[i].Closest(point) - point).magnitude <= radius + (sh[i].box ? 0 : sh[i].r)) return cols[i];
-			return null;
-		}
 
 		static List<Collider2D> Colliders(int mask, out List<PhysShape2D> shapes)
 		{

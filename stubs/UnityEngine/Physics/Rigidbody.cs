@@ -16,7 +16,6 @@ namespace UnityEngine
 		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
 		public Vector3 centerOfMass { get; set; }
-		public Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
 		public float maxAngularVelocity { get; set; } = 7f;
 		public CollisionDetectionMode collisionDetectionMode { get; set; }
 		public Vector3 position { get => transform.position; set => transform.position = value; }
