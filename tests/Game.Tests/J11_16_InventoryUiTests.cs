@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -33,6 +34,7 @@ public class InventoryUiTests
 		Assert.Equal(0.2f, rifle.transform.Find("img_condition").GetComponent<Image>().fillAmount, 3);
 		Assert.Equal("rifle", rifle.transform.Find("img_icon").GetComponent<Image>().sprite.name);
 		Assert.False(Kit.Usi(Kit.DashPath).gameObject.activeSelf);
+		Assert.All((List<UiSlotLi>)Build.Get(up, "uiSlotLis"), x => Assert.Equal(x.slot.type != Slot.Type.ActiveSkill, x.gameObject.activeSelf));
 		Assert.Equal(Build.HandPath, up.selectedUSI.slotItemS.path);
 		Assert.Equal("00000000", Btns());
 		Build.Click(rifle.gameObject);

@@ -157,7 +157,7 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
                     uiSlotItems_player[i].gameObject.SetActive(!(uiSlotItems_player[i].slotItemS.p is Skill));
 
                 for (int i = 0; i < uiSlotLis.Count; i++)
-                    uiSlotLis[i].gameObject.SetActive(!(uiSlotLis[i].slot.type == Slot.Type.PassiveSkill || uiSlotLis[i].slot.type == Slot.Type.PassiveSkill));
+                    uiSlotLis[i].gameObject.SetActive(!(uiSlotLis[i].slot.type == Slot.Type.ActiveSkill || uiSlotLis[i].slot.type == Slot.Type.PassiveSkill));
                 r.sr_uiSlotLis.verticalNormalizedPosition = 1;
 
                 ToggleSubPopup(false, true, false, false, true, false, false);
