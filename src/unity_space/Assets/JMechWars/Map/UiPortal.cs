@@ -44,9 +44,4 @@ public class UiPortal : MonoBehaviour
             btn_stages.Add(btn);
         }
     }
-
-    public void OnClick_close()
-    {
-        Toggle(false, null);
-    }
 }
