@@ -24,16 +24,13 @@ namespace SA.Common.Pattern
 				return instance;
 			}
 		}
-		public static bool HasInstance { get { return instance != null; } }
 	}
 }
 
-public enum GADBannerSize { BANNER, SMART_BANNER, MEDIUM_RECTANGLE, FULL_BANNER, LEADERBOARD }
+public enum GADBannerSize { BANNER }
 
 public interface GoogleMobileAdBanner
 {
-	bool IsLoaded { get; }
-	bool IsOnScreen { get; }
 	void Show();
 	void Hide();
 }
@@ -53,9 +50,6 @@ public interface GoogleMobileAdInterface
 
 public class AndroidAdBanner : GoogleMobileAdBanner
 {
-	public int id { get; internal set; }
-	public TextAnchor anchor { get; internal set; }
-	public GADBannerSize size { get; internal set; }
 	public bool IsLoaded { get; internal set; }
 	public bool IsOnScreen { get; internal set; }
 	public bool ShowOnLoad = true;
@@ -87,7 +81,7 @@ public class AndroidAdMobController : SA.Common.Pattern.Singleton<AndroidAdMobCo
 	public GoogleMobileAdBanner CreateAdBanner(TextAnchor anchor, GADBannerSize size)
 	{
 		if (!IsInited) { Debug.LogWarning("CreateAdBanner shoudl be called only after Init function. Call ignored"); return null; }
-		var b = new AndroidAdBanner { id = banners.Count + 1, anchor = anchor, size = size };
+		var b = new AndroidAdBanner { };
 		banners.Add(b);
 		PluginQueue.Later(() => { b.IsLoaded = true; if (b.ShowOnLoad) b.IsOnScreen = true; });
 		return b;
@@ -125,7 +119,7 @@ public class AndroidAdMobController : SA.Common.Pattern.Singleton<AndroidAdMobCo
 
 public class GoogleProductTemplate
 {
-	public string SKU = "", Title = "", Description = "", LocalizedPrice = "";
+	public string Title = "";
 }
 
 public class GooglePurchaseTemplate
@@ -141,13 +135,12 @@ public class AndroidInventory
 
 public class BillingResult
 {
-	public const int OK = 0, USER_CANCELED = 1, SERVICE_UNAVAILABLE = 2, BILLING_UNAVAILABLE = 3, ERROR = 6;
+	public const int OK = 0, USER_CANCELED = 1, SERVICE_UNAVAILABLE = 2;
 	public readonly int Response;
 	public readonly string Message;
 	public readonly GooglePurchaseTemplate Purchase;
 	public BillingResult(int response, string message, GooglePurchaseTemplate purchase = null) { Response = response; Message = message; Purchase = purchase; }
 	public bool IsSuccess { get { return Response == OK; } }
-	public bool IsFailure { get { return !IsSuccess; } }
 	public override string ToString() { return "BillingResult(" + Response + ": " + Message + ")"; }
 }
 
@@ -200,8 +193,7 @@ public class AndroidInAppPurchaseManager : SA.Common.Pattern.Singleton<AndroidIn
 
 public class AndroidMessage
 {
-	public readonly string title, message;
-	AndroidMessage(string title, string message) { this.title = title; this.message = message; }
+	AndroidMessage(string title, string message) { }
 	public static AndroidMessage Create(string title, string message)
 	{
 		Debug.Log(title + ": " + message);

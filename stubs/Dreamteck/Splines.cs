@@ -7,15 +7,13 @@ namespace Dreamteck.Splines
 	[System.Serializable]
 	public struct SplinePoint
 	{
-		public Vector3 position, normal;
-		public float size;
-		public Color color;
-		public SplinePoint(Vector3 position) { this.position = position; normal = Vector3.up; size = 1f; color = Color.white; }
+		public Vector3 position;
+		public SplinePoint(Vector3 position) { this.position = position; }
 	}
 
 	public class SplineComputer : MonoBehaviour
 	{
-		public enum Space { World, Local }
+		public enum Space { World }
 		[SerializeField] SplinePoint[] points = new SplinePoint[0];
 		public bool isClosed;
 		public int pointCount { get { return points.Length; } }

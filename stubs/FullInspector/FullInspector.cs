@@ -1,5 +1,5 @@
 // Stand-in for Full Inspector (FullInspector namespace), headless: BaseBehavior is a MonoBehaviour whose fields the engine's
-// serializer treats as Full Inspector does (dictionaries too); the Inspector* attributes only drive the editor, so they just hold their values.
+// serializer treats as Full Inspector does (dictionaries too); the Inspector* attributes only drive the editor.
 using System;
 using UnityEngine;
 
@@ -17,8 +17,8 @@ namespace FullInspector
 	[AttributeUsage(AttributeTargets.All)] public sealed class InspectorButtonAttribute : Attribute { }
 	[AttributeUsage(AttributeTargets.All)] public sealed class InspectorCollapsedFoldoutAttribute : Attribute { }
 	[AttributeUsage(AttributeTargets.All)] public sealed class InspectorDividerAttribute : Attribute { }
-	[AttributeUsage(AttributeTargets.All)] public sealed class InspectorHeaderAttribute : Attribute { public string Header; public InspectorHeaderAttribute(string header) { Header = header; } }
-	[AttributeUsage(AttributeTargets.All)] public sealed class InspectorHideIfAttribute : Attribute { public string ConditionalMemberName; public InspectorHideIfAttribute(string conditionalMemberName) { ConditionalMemberName = conditionalMemberName; } }
-	[AttributeUsage(AttributeTargets.All)] public sealed class InspectorMarginAttribute : Attribute { public int Margin; public InspectorMarginAttribute(int margin) { Margin = margin; } }
-	[AttributeUsage(AttributeTargets.All)] public sealed class InspectorShowIfAttribute : Attribute { public string ConditionalMemberName; public InspectorShowIfAttribute(string conditionalMemberName) { ConditionalMemberName = conditionalMemberName; } }
+	[AttributeUsage(AttributeTargets.All)] public sealed class InspectorHeaderAttribute : Attribute { public InspectorHeaderAttribute(string header) { } }
+	[AttributeUsage(AttributeTargets.All)] public sealed class InspectorHideIfAttribute : Attribute { public InspectorHideIfAttribute(string conditionalMemberName) { } }
+	[AttributeUsage(AttributeTargets.All)] public sealed class InspectorMarginAttribute : Attribute { public InspectorMarginAttribute(int margin) { } }
+	[AttributeUsage(AttributeTargets.All)] public sealed class InspectorShowIfAttribute : Attribute { public InspectorShowIfAttribute(string conditionalMemberName) { } }
 }

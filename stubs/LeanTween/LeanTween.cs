@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum LeanTweenType { notUsed, linear, easeOutQuint, easeInOutCirc, easeOutElastic, punch }
+public enum LeanTweenType { linear, easeOutQuint, easeInOutCirc, easeOutElastic, punch }
 
 public class LTDescr
 {
@@ -20,7 +20,6 @@ public class LTDescr
 	internal Action<float> onValue;
 	internal Action onComplete;
 	public int uniqueId { get; internal set; }
-	public int id { get { return uniqueId; } }
 
 	public LTDescr setDelay(float delay) { this.delay = delay; return this; }
 	public LTDescr setEase(LeanTweenType easeType) { ease = easeType; return this; }
@@ -51,8 +50,6 @@ public class LeanTween
 {
 	static List<LTDescr> tweens = new List<LTDescr>();
 	static int lastId;
-
-	public static int tweensRunning { get { return tweens.Count; } }
 
 	public static LTDescr delayedCall(float delayTime, Action callback) { return Add(new LTDescr { kind = LTDescr.Kind.Call, time = delayTime, onComplete = callback }); }
 	public static LTDescr delayedCall(GameObject gameObject, float delayTime, Action callback) { return Add(new LTDescr { kind = LTDescr.Kind.Call, trans = gameObject, hasTrans = true, time = delayTime, onComplete = callback }); }

@@ -21,7 +21,7 @@ public static class PhotonNetwork
 	static float connectedAt, sinceSerialize;
 
 	public static bool autoJoinLobby = true;
-	public static int sendRate = 20, sendRateOnSerialize = 10;
+	public static int sendRateOnSerialize = 10;
 	public static PhotonPlayer player { get; private set; } = new PhotonPlayer(true, -1, "");
 
 	public static bool connected { get { return offline || state >= State.Master && state != State.Disconnecting; } }
@@ -230,7 +230,6 @@ public static class PhotonNetwork
 		throw new Exception("AllocateViewID() failed. User " + ownerId + " is out of viewIDs. It seems all available are in use.");
 	}
 
-	public static void Destroy(PhotonView targetView) { if (targetView) Destroy(targetView.gameObject); }
 	public static void Destroy(GameObject targetGo)
 	{
 		if (targetGo == null) return;
@@ -283,7 +282,7 @@ public static class PhotonNetwork
 	{
 		state = State.Disconnected; offline = false; current = null; rooms.Clear(); spawned.Clear(); lastViewIds.Clear(); others.Clear();
 		lastInstantiationId = 0; connectedAt = 0f; sinceSerialize = 0f;
-		autoJoinLobby = true; sendRate = 20; sendRateOnSerialize = 10;
+		autoJoinLobby = true; sendRateOnSerialize = 10;
 		player = new PhotonPlayer(true, -1, "");
 	}
 }

@@ -13,7 +13,6 @@ namespace ExitGames.Client.Photon
 	public class Hashtable : Dictionary<object, object>
 	{
 		public Hashtable() { }
-		public Hashtable(int capacity) : base(capacity) { }
 		public new object this[object key] { get { return key != null && TryGetValue(key, out var v) ? v : null; } set { base[key] = value; } }
 		public override string ToString() { return "{" + string.Join(", ", this.Select(p => p.Key + "=" + p.Value)) + "}"; }
 	}
@@ -23,21 +22,19 @@ namespace Photon
 {
 	public class MonoBehaviour : UnityEngine.MonoBehaviour
 	{
-		public PhotonView photonView { get { return GetComponent<PhotonView>(); } }
 	}
 }
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
-public enum CloudRegionCode { eu = 0, us = 1, asia = 2, jp = 3, none = 4, au = 5, usw = 6, sa = 7, cae = 8, kr = 9, @in = 10, ru = 11, rue = 12 }
+public enum PhotonTargets { All, Others, MasterClient, OthersBuffered }
+public enum CloudRegionCode { us = 1, none = 4 }
 
 [AttributeUsage(AttributeTargets.Method)] public class PunRPC : Attribute { }
 
 public struct PhotonMessageInfo
 {
 	public readonly PhotonPlayer sender;
-	public readonly PhotonView photonView;
 	public readonly double timestamp;
-	public PhotonMessageInfo(PhotonPlayer player, double timestamp, PhotonView view) { sender = player; this.timestamp = timestamp; photonView = view; }
+	public PhotonMessageInfo(PhotonPlayer player, double timestamp, PhotonView view) { sender = player; this.timestamp = timestamp; }
 	public override string ToString() { return "[PhotonMessageInfo: Sender='" + sender + "' Senttime=" + timestamp + "]"; }
 }
 
@@ -84,24 +81,16 @@ public class PhotonStream
 	int pos;
 	public PhotonStream(bool write, object[] incomingData) { this.write = write; data = incomingData == null ? new List<object>() : new List<object>(incomingData); }
 	public bool isWriting { get { return write; } }
-	public bool isReading { get { return !write; } }
-	public int Count { get { return data.Count; } }
 	public object[] ToArray() { return data.ToArray(); }
-	public void SendNext(object obj) { if (!write) { Debug.LogError("Error: you cannot write/send to a stream that is in reading mode"); return; } data.Add(obj); }
-	public object ReceiveNext() { if (write) { Debug.LogError("Error: you cannot read this stream that you are writing!"); return null; } return pos < data.Count ? data[pos++] : null; }
-	public object PeekNext() { return !write && pos < data.Count ? data[pos] : null; }
 	void Ser<T>(ref T value) { if (write) data.Add(value); else if (pos < data.Count) value = (T)data[pos++]; }
 	public void Serialize(ref float value) { Ser(ref value); }
 	public void Serialize(ref int value) { Ser(ref value); }
-	public void Serialize(ref bool value) { Ser(ref value); }
-	public void Serialize(ref string value) { Ser(ref value); }
 	public void Serialize(ref Vector3 value) { Ser(ref value); }
 	public void Serialize(ref Quaternion value) { Ser(ref value); }
 }
 
 public class TypedLobby
 {
-	public string Name = "";
 	public static readonly TypedLobby Default = new TypedLobby();
 }
 
@@ -121,10 +110,6 @@ public class RoomInfo
 	internal int playerCount;
 	public string Name { get; internal set; }
 	public Hashtable CustomProperties { get { return props; } }
-	public int PlayerCount { get { return playerCount; } }
-	public byte MaxPlayers { get { return maxPlayers; } }
-	public bool IsOpen { get { return open; } }
-	public bool IsVisible { get { return visible; } }
 	public override string ToString() { return "Room: '" + Name + "' " + (visible ? "visible" : "hidden") + "," + (open ? "open" : "closed") + " " + playerCount + "/" + maxPlayers + " players."; }
 }
 
@@ -132,9 +117,7 @@ public class Room : RoomInfo
 {
 	internal string[] lobbyProps = new string[0];
 	internal int lastActor, masterClientId;
-	public new byte MaxPlayers { get { return maxPlayers; } set { maxPlayers = value; } }
-	public new bool IsOpen { get { return open; } set { open = value; } }
-	public new bool IsVisible { get { return visible; } set { visible = value; } }
+	public byte MaxPlayers { get { return maxPlayers; } set { maxPlayers = value; } }
 	internal RoomInfo ListEntry()
 	{
 		var r = new RoomInfo { Name = Name, open = open, visible = visible, maxPlayers = maxPlayers, playerCount = playerCount };

@@ -7,12 +7,9 @@ namespace RootMotion.FinalIK
 	public abstract class IKSolver
 	{
 		public Vector3 IKPosition;
-		public float IKPositionWeight = 1f;
 		public int updateCount;
-		public Vector3 solvedIKPosition;
 		public void SetIKPosition(Vector3 position) { IKPosition = position; }
-		public Vector3 GetIKPosition() { return IKPosition; }
-		public void Update() { updateCount++; solvedIKPosition = IKPosition; }
+		public void Update() { updateCount++; }
 	}
 
 	[System.Serializable] public class IKSolverCCD : IKSolver { }

@@ -22,11 +22,10 @@ namespace UnityEngine
 		internal static List<string> sceneOrder = new List<string>();
 		internal static Dictionary<string, Object> resources = new Dictionary<string, Object>();
 		internal static List<(AsyncOperation op, string name, LoadSceneMode mode)> loads = new List<(AsyncOperation, string, LoadSceneMode)>();
-		internal static string activeScene = "", buildingScene;
+		internal static string activeScene = "";
 		static int deferDepth;
 		static List<Component> deferred = new List<Component>();
 		internal static bool inFixed;
-		internal static float frameDt = 0.02f;
 		/// <summary>Everything Debug.Log printed, for a host or test to read.</summary>
 		public static readonly List<string> logs = new List<string>();
 		/// <summary>Exceptions thrown inside messages and coroutines (logged, as Unity does, and kept here).</summary>
@@ -42,7 +41,6 @@ namespace UnityEngine
 		// ---- host API ----
 		public static void Step(float dt = 0.02f)
 		{
-			frameDt = dt;
 			Time.frameCount++;
 			Time.unscaledDeltaTime = dt;
 			Time.unscaledTime += dt;
@@ -85,7 +83,7 @@ namespace UnityEngine
 			objects = new List<GameObject>(); components = new List<Component>(); pendingStart = new List<Component>();
 			routines = new List<Coroutine>(); destroys.Clear(); invokes.Clear(); deferred.Clear(); deferDepth = 0;
 			scenes.Clear(); sceneOrder.Clear(); resources.Clear(); loads.Clear();
-			activeScene = ""; buildingScene = null; inFixed = false; frameDt = 0.02f;
+			activeScene = ""; inFixed = false;
 			logs.Clear(); exceptions.Clear();
 			Time.Reset(); Input.Reset(); Screen.Reset(); Application.Reset(); PlayerPrefs.Reset(); Random.Reset(0);
 			PhysicsReset(); PluginsReset(); UiReset(); GraphicsReset();
@@ -104,7 +102,6 @@ namespace UnityEngine
 		internal static void Register(GameObject g)
 		{
 			objects.Add(g);
-			g.sceneName = buildingScene ?? activeScene;
 		}
 		internal static IEnumerable<GameObject> LiveObjects() { return objects.Where(g => !g.destroyed && !g.isAsset).ToList(); }
 		internal static IEnumerable<Object> FindAll(Type type)
@@ -320,7 +317,6 @@ namespace UnityEngine
 
 		internal static void AddInvoke(MonoBehaviour mb, string name, float time, float repeat) { invokes.Add((mb, name, Time.time + time, repeat)); }
 		internal static void CancelInvokes(MonoBehaviour mb, string name) { invokes.RemoveAll(i => i.mb == (object)mb && (name == null || i.name == name)); }
-		internal static bool IsInvoking(MonoBehaviour mb, string name) { return invokes.Any(i => i.mb == (object)mb && i.name == name); }
 		static void RunInvokes()
 		{
 			foreach (var inv in invokes.ToList())
@@ -570,12 +566,10 @@ namespace UnityEngine
 			{
 				foreach (var g in LiveObjects().Where(g => g.tr.parentTr == null && !g.keep).ToList()) DestroyTree(g, false);
 				activeScene = name;
-				Time.levelLoadTime = Time.time;
 			}
-			buildingScene = name;
 			deferDepth++;
 			try { scenes[name](); }
-			finally { deferDepth--; buildingScene = null; }
+			finally { deferDepth--; }
 			FlushDeferred();
 			int index = sceneOrder.IndexOf(name);
 			foreach (var c in components.ToList())

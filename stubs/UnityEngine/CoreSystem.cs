@@ -10,7 +10,7 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		internal static float frameTime, frameDelta = 0.02f, levelLoadTime;
+		internal static float frameTime, frameDelta = 0.02f;
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
 		public static float deltaTime { get { return Engine.inFixed ? fixedDeltaTime : frameDelta; } }
@@ -19,25 +19,20 @@ namespace UnityEngine
 		public static float unscaledTime { get; internal set; }
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float realtimeSinceStartup { get; internal set; }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 		public static int frameCount { get; internal set; }
 		internal static void Reset()
 		{
-			frameTime = 0; frameDelta = 0.02f; levelLoadTime = 0; fixedDeltaTime = 0.02f; timeScale = 1f;
+			frameTime = 0; frameDelta = 0.02f; fixedDeltaTime = 0.02f; timeScale = 1f;
 			fixedTime = 0; unscaledTime = 0; unscaledDeltaTime = 0; realtimeSinceStartup = 0; frameCount = 0;
 		}
 	}
 
-	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2 }
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -61,7 +56,6 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get; set; }
 		public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out var v) ? v : 0f; }
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !lastKeys.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key) && lastKeys.Contains(key); }
@@ -70,7 +64,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return !mouse[button] && lastMouse[button]; }
 		public static int touchCount { get { return touchList.Length; } }
 		public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
-		public static Touch GetTouch(int index) { return touchList[index]; }
 
 		// host side
 		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
@@ -103,7 +96,7 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
+		WindowsPlayer = 2, Android = 11
 	}
 
 	public static class Application
@@ -115,10 +108,6 @@ namespace UnityEngine
 		public static string dataPath { get; set; } = defaultData;
 		public static string persistentDataPath { get { return persistent; } set { persistent = value; PlayerPrefs.Reset(true); } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-		public static void Quit() { Debug.Log("Application.Quit"); }
 		internal static void Reset()
 		{
 			platform = RuntimePlatform.WindowsPlayer; dataPath = defaultData; targetFrameRate = -1;
@@ -129,14 +118,10 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Write(message?.ToString() ?? "Null"); }
-		public static void LogFormat(string format, params object[] args) { Write(string.Format(format, args)); }
 		public static void LogWarning(object message) { Write(message?.ToString() ?? "Null"); }
 		public static void LogError(object message) { Write(message?.ToString() ?? "Null"); }
-		public static void LogException(Exception e) { Engine.Report(e); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 		static void Write(string s) { Engine.logs.Add(s); Console.WriteLine(s); }
@@ -158,11 +143,7 @@ namespace UnityEngine
 		internal static void Reset(bool fromFile = false) { values = fromFile ? null : new Dictionary<string, object>(); }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
-		public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) && (v is long || v is int) ? Convert.ToInt32(v) : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out var v) && (v is double || v is float) ? Convert.ToSingle(v) : defaultValue; }
 		public static void SetString(string key, string value) { Values[key] = value; Save(); }
-		public static void SetInt(string key, int value) { Values[key] = (long)value; Save(); }
-		public static void SetFloat(string key, float value) { Values[key] = (double)value; Save(); }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
 		public static void DeleteAll() { Values.Clear(); Save(); }
@@ -182,7 +163,6 @@ namespace UnityEngine
 			return asset is GameObject g && (typeof(Component).IsAssignableFrom(type) || type.IsInterface) ? g.GetComponent(type) : null;
 		}
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static Object Load(string path, Type type) { return Engine.resources.TryGetValue(path, out var a) ? (Object)As(a, type) : null; }
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
@@ -193,11 +173,6 @@ namespace UnityEngine
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
@@ -214,23 +189,19 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public int buildIndex { get; internal set; }
-		public bool isLoaded { get { return name != null; } }
 	}
 
 	public static class SceneManager
 	{
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.QueueLoad(sceneName, mode, false); }
-		public static void LoadScene(int sceneBuildIndex) { LoadScene(Engine.sceneOrder[sceneBuildIndex]); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Engine.QueueLoad(sceneName, mode, true); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return LoadSceneAsync(Engine.sceneOrder[sceneBuildIndex], mode); }
-		public static Scene GetActiveScene() { return new Scene { name = Engine.activeScene, buildIndex = Engine.sceneOrder.IndexOf(Engine.activeScene) }; }
+		public static Scene GetActiveScene() { return new Scene { name = Engine.activeScene }; }
 	}
 }
 
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
+	public enum TextAnchor { UpperRight = 2 }
 }

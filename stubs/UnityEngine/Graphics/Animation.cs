@@ -4,24 +4,17 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
+	public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1 }
 
 	public struct AnimatorStateInfo
 	{
-		internal int m_Name, m_Path; internal float m_Time, m_Length, m_Speed; internal bool m_Loop;
-		public int fullPathHash => m_Path;
-		public int shortNameHash => m_Name;
+		internal int m_Name, m_Path; internal float m_Time;
 		public float normalizedTime => m_Time;
-		public float length => m_Length;
-		public float speed => m_Speed;
-		public bool loop => m_Loop;
 		public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_Name || h == m_Path; }
 	}
 
 	public abstract class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-		public static ScriptableObject CreateInstance(Type t) => (ScriptableObject)Activator.CreateInstance(t, true);
 	}
 
 	// Unity calls these from the state machine of the controller; here the host calls them.
@@ -74,9 +67,7 @@ namespace UnityEngine
 		}
 
 		public Vector3 deltaPosition { get; set; }
-		public Quaternion deltaRotation { get; set; } = Quaternion.identity;
 		public AnimatorCullingMode cullingMode { get; set; } = AnimatorCullingMode.AlwaysAnimate;
-		public bool applyRootMotion { get; set; }
 		public float speed { get; set; } = 1f;
 
 		public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
@@ -91,17 +82,12 @@ namespace UnityEngine
 		public void SetBool(int id, bool value) => P.bools[id] = value;
 		public bool GetBool(string name) => GetBool(StringToHash(name));
 		public bool GetBool(int id) => P.bools.TryGetValue(id, out var v) && v;
-		// without a controller no transition consumes a trigger: it stays set until ResetTrigger
+		// without a controller no transition consumes a trigger: it stays set
 		public void SetTrigger(string name) => SetTrigger(StringToHash(name));
 		public void SetTrigger(int id) => P.bools[id] = true;
-		public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
-		public void ResetTrigger(int id) => P.bools[id] = false;
 
 		public float GetLayerWeight(int layerIndex) => layerIndex == 0 ? 1f : L(layerIndex).weight;
 		public void SetLayerWeight(int layerIndex, float weight) { if (layerIndex != 0) L(layerIndex).weight = weight; }
-
-		// host side: clip length of a state (default 1 s), which scales normalized time
-		public void SetStateLength(string stateName, float seconds) => P.lengths[StringToHash(stateName)] = seconds;
 
 		void Enter(int hash, int layer, float nTime, bool restart)
 		{
@@ -119,12 +105,11 @@ namespace UnityEngine
 
 		// current state of layer 0 (for hosts and tests)
 		public string currentState => GetCurrentStateName(0);
-		public int currentStateHash => L(0).hash;
 		public string GetCurrentStateName(int layer) { var l = L(layer); return l.playing ? NameOf(l.hash) ?? l.hash.ToString() : null; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			var l = L(layerIndex); string n = NameOf(l.hash);
-			return new AnimatorStateInfo { m_Name = l.hash, m_Path = n != null ? StringToHash((layerIndex == 0 ? "Base Layer" : "Layer" + layerIndex) + "." + n) : l.hash, m_Time = l.time, m_Length = l.length, m_Speed = speed, m_Loop = true };
+			return new AnimatorStateInfo { m_Name = l.hash, m_Path = n != null ? StringToHash((layerIndex == 0 ? "Base Layer" : "Layer" + layerIndex) + "." + n) : l.hash, m_Time = l.time };
 		}
 
 		public void Update(float deltaTime)
@@ -154,7 +139,6 @@ namespace UnityEngine
 		public AnimationCurve() { }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 		public Keyframe[] keys { get => (Keyframe[])m_Keys.Clone(); set { m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); } }
-		public int length => m_Keys.Length;
 		// cubic Hermite between keys with their tangents (infinite tangent = step), clamped outside the keys
 		public float Evaluate(float time)
 		{
@@ -174,6 +158,5 @@ namespace UnityEngine
 			float s = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, s), new Keyframe(timeEnd, valueEnd, s, 0f));
 		}
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) => new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 	}
 }

@@ -18,19 +18,16 @@ namespace UnityEngine
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public bool playOnAwake { get; set; } = true;
-		public float spatialBlend { get; set; }
 		public bool isPlaying => m_Playing && !m_Paused;
-		public float time { get => m_Time; set => m_Time = value; }
 		// host/test side: the last PlayOneShot request and how many were made
 		public AudioClip lastOneShot { get; private set; }
-		public float lastOneShotVolume { get; private set; }
 		public int oneShotCount { get; private set; }
 
 		public void Play() { if (clip == null) return; m_Playing = true; m_Paused = false; m_Time = 0f; }
 		public void Stop() { m_Playing = false; m_Paused = false; m_Time = 0f; }
 		public void Pause() { if (m_Playing) m_Paused = true; }
 		public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-		public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip == null) return; lastOneShot = clip; lastOneShotVolume = volumeScale; oneShotCount++; }
+		public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip == null) return; lastOneShot = clip; oneShotCount++; }
 
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
@@ -38,7 +35,7 @@ namespace UnityEngine
 			var go = new GameObject("One shot audio");
 			go.transform.position = position;
 			var s = go.AddComponent<AudioSource>();
-			s.clip = clip; s.spatialBlend = 1f; s.volume = volume; s.Play();
+			s.clip = clip; s.volume = volume; s.Play();
 			Destroy(go, (clip != null ? clip.length : 0f) * (Time.timeScale < 0.01f ? 0.01f : Time.timeScale));
 		}
 

@@ -5,7 +5,7 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine.Rendering
 {
-	public enum LightProbeUsage { Off = 0, BlendProbes = 1, UseProxyVolume = 2 }
+	public enum LightProbeUsage { Off = 0, BlendProbes = 1 }
 }
 
 namespace UnityEngine
@@ -42,17 +42,11 @@ namespace UnityEngine
 
 	public class SpriteRenderer : Renderer
 	{
-		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
 	}
 
 	public class TrailRenderer : Renderer
 	{
-		public float time { get; set; } = 5f;
-		public float startWidth { get; set; } = 1f;
-		public float endWidth { get; set; } = 1f;
-		public Color startColor { get; set; } = Color.white;
-		public Color endColor { get; set; } = Color.white;
 	}
 
 	public class LineRenderer : Renderer
@@ -81,7 +75,6 @@ namespace UnityEngine
 		Transform[] m_Bones = new Transform[0];
 		public Transform[] bones { get => (Transform[])m_Bones.Clone(); set => m_Bones = value == null ? new Transform[0] : (Transform[])value.Clone(); }
 		public Mesh sharedMesh { get; set; }
-		public Transform rootBone { get; set; }
 	}
 
 	public struct LOD
@@ -98,7 +91,6 @@ namespace UnityEngine
 		float[] m_Heights = new float[0], m_Fades = new float[0];
 		Renderer[][] m_Renderers = new Renderer[0][];
 		public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-		public int lodCount => m_Heights.Length;
 		public LOD[] GetLODs()
 		{
 			var r = new LOD[m_Heights.Length];
@@ -115,7 +107,6 @@ namespace UnityEngine
 	public class Light : Behaviour
 	{
 		public Color color { get; set; } = Color.white;
-		public float intensity { get; set; } = 1f;
 	}
 
 	// Unity's particle defaults; time runs while it plays, a non-looping system ends after duration + startLifetime
@@ -131,7 +122,6 @@ namespace UnityEngine
 		public bool loop { get; set; } = true;
 		public bool playOnAwake { get; set; } = true;
 		public bool isPlaying => m_Playing;
-		public float time { get => m_Time; set => m_Time = value; }
 		IEnumerable<ParticleSystem> Tree(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
 		public void Play() => Play(true);
 		public void Play(bool withChildren) { foreach (var p in Tree(withChildren)) { if (!p.m_Playing) p.m_Time = 0f; p.m_Playing = true; } }
@@ -151,7 +141,6 @@ namespace UnityEngine
 	{
 		static readonly int ColorId = Shader.PropertyToID("_Color"), MainTexId = Shader.PropertyToID("_MainTex");
 		Dictionary<int, Color> m_Colors = new Dictionary<int, Color>();
-		Dictionary<int, float> m_Floats = new Dictionary<int, float>();
 		Dictionary<int, Texture> m_Textures = new Dictionary<int, Texture>();
 		Dictionary<int, Vector2> m_Offsets = new Dictionary<int, Vector2>();
 		internal Renderer instanceOwner;
@@ -159,23 +148,17 @@ namespace UnityEngine
 		public Material(Material source)
 		{
 			shader = source.shader; name = source.name;
-			m_Colors = new Dictionary<int, Color>(source.m_Colors); m_Floats = new Dictionary<int, float>(source.m_Floats);
+			m_Colors = new Dictionary<int, Color>(source.m_Colors);
 			m_Textures = new Dictionary<int, Texture>(source.m_Textures); m_Offsets = new Dictionary<int, Vector2>(source.m_Offsets);
 		}
 		public Shader shader { get; set; }
-		public Color color { get => GetColor(ColorId); set => SetColor(ColorId, value); }
 		public Texture mainTexture { get => GetTexture(MainTexId); set => SetTexture(MainTexId, value); }
 		public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
 		public Color GetColor(int nameID) => m_Colors.TryGetValue(nameID, out var c) ? c : default(Color);
 		public void SetColor(string name, Color color) => SetColor(Shader.PropertyToID(name), color);
 		public void SetColor(int nameID, Color color) => m_Colors[nameID] = color;
-		public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-		public float GetFloat(int nameID) => m_Floats.TryGetValue(nameID, out var f) ? f : 0f;
-		public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
-		public void SetFloat(int nameID, float value) => m_Floats[nameID] = value;
 		public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
 		public Texture GetTexture(int nameID) => m_Textures.TryGetValue(nameID, out var t) ? t : null;
-		public void SetTexture(string name, Texture texture) => SetTexture(Shader.PropertyToID(name), texture);
 		public void SetTexture(int nameID, Texture texture) => m_Textures[nameID] = texture;
 		public Vector2 GetTextureOffset(string name) => GetTextureOffset(Shader.PropertyToID(name));
 		public Vector2 GetTextureOffset(int nameID) => m_Offsets.TryGetValue(nameID, out var o) ? o : Vector2.zero;
@@ -199,7 +182,6 @@ namespace UnityEngine
 	// gizmos are drawn only by the editor's scene view
 	public static class Gizmos
 	{
-		public static Color color { get; set; } = Color.white;
 		public static void DrawSphere(Vector3 center, float radius) { }
 	}
 
@@ -208,13 +190,11 @@ namespace UnityEngine
 		float m_Aspect = -1f;
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public int pixelWidth => Screen.width;
 		public int pixelHeight => Screen.height;
 		public float aspect { get => m_Aspect > 0f ? m_Aspect : (float)pixelWidth / pixelHeight; set => m_Aspect = value; }
-		public void ResetAspect() => m_Aspect = -1f;
 		public static Camera main
 		{
 			get { foreach (var c in FindObjectsOfType<Camera>()) if (c.isActiveAndEnabled && c.CompareTag("MainCamera")) return c; return null; }

@@ -35,7 +35,6 @@ namespace UnityEngine
 		}
 		static int Wrap(int v, int n) => ((v % n) + n) % n;
 		public Color GetPixel(int x, int y) { CheckReadable(); return m_Pixels[Wrap(y, m_Height) * m_Width + Wrap(x, m_Width)]; }
-		public void SetPixel(int x, int y, Color color) { CheckReadable(); if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) m_Pixels[y * m_Width + x] = Store(color); }
 		public Color[] GetPixels() { CheckReadable(); return (Color[])m_Pixels.Clone(); }
 		public void SetPixels(Color[] colors) => SetPixels(0, 0, m_Width, m_Height, colors);
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
@@ -108,17 +107,12 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-			new Sprite { name = "", texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
+			new Sprite { name = "" };
 	}
 
 	public struct BoneWeight
 	{
-		public float weight0, weight1, weight2, weight3;
 		public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
 	}
 
@@ -140,7 +134,6 @@ namespace UnityEngine
 		static T[] Copy<T>(T[] a) => a == null ? new T[0] : (T[])a.Clone();
 		public Mesh() { name = ""; }
 		public Vector3[] vertices { get => Copy(m_Vertices); set => m_Vertices = Copy(value); }
-		public Vector3[] normals { get => Copy(m_Normals); set => m_Normals = Copy(value); }
 		public Vector2[] uv { get => Copy(m_UV); set => m_UV = Copy(value); }
 		public BoneWeight[] boneWeights { get => Copy(m_BoneWeights); set => m_BoneWeights = Copy(value); }
 		public Matrix4x4[] bindposes { get => Copy(m_Bindposes); set => m_Bindposes = Copy(value); }
@@ -151,13 +144,6 @@ namespace UnityEngine
 			get => m_SubMeshes.Count;
 			set { while (m_SubMeshes.Count < value) m_SubMeshes.Add(new int[0]); if (value >= 0 && value < m_SubMeshes.Count) m_SubMeshes.RemoveRange(value, m_SubMeshes.Count - value); }
 		}
-		public int[] triangles
-		{
-			get { var all = new List<int>(); foreach (var s in m_SubMeshes) all.AddRange(s); return all.ToArray(); }
-			set { m_SubMeshes = new List<int[]> { Copy(value) }; }
-		}
-		public int[] GetTriangles(int submesh) => Copy(m_SubMeshes[submesh]);
-		public void SetTriangles(int[] triangles, int submesh) { m_SubMeshes[submesh] = Copy(triangles); }
 		public void RecalculateBounds()
 		{
 			if (m_Vertices.Length == 0) { bounds = default(Bounds); return; }

@@ -5,9 +5,7 @@ namespace UnityEngine
 {
 	public class PhysicMaterial : Object
 	{
-		public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
 		public PhysicMaterial() { }
-		public PhysicMaterial(string name) { this.name = name; }
 	}
 
 	public class Collider : Component
@@ -16,7 +14,6 @@ namespace UnityEngine
 		public bool enabled { get => m_Enabled; set => m_Enabled = value; }
 		public bool isTrigger { get; set; }
 		public PhysicMaterial material { get; set; }
-		public PhysicMaterial sharedMaterial { get => material; set => material = value; }
 		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 		public Bounds bounds => Shape(out PhysShape s) ? s.Bounds() : new Bounds(transform.position, Vector3.zero);
 		internal virtual bool Shape(out PhysShape s) { s = default; return false; }
@@ -63,7 +60,6 @@ namespace UnityEngine
 	// Treated as a box of its mesh's bounds (a unit cube without a mesh).
 	public class MeshCollider : Collider
 	{
-		public bool convex { get; set; }
 		public Mesh sharedMesh { get; set; }
 		internal override bool Shape(out PhysShape s)
 		{

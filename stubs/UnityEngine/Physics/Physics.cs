@@ -10,23 +10,6 @@ namespace UnityEngine
 		public int value { get => m_Mask; set => m_Mask = value; }
 		public static implicit operator int(LayerMask m) => m.m_Mask;
 		public static implicit operator LayerMask(int v) => new LayerMask { m_Mask = v };
-		static readonly string[] s_Names = new string[32];
-		static LayerMask() => ResetNames();
-		internal static void ResetNames()
-		{
-			Array.Clear(s_Names, 0, 32);
-			s_Names[0] = "Default"; s_Names[1] = "TransparentFX"; s_Names[2] = "Ignore Raycast"; s_Names[4] = "Water"; s_Names[5] = "UI";
-		}
-		// Host side: the project's own layer names (Unity's Tags and Layers settings).
-		public static void SetLayerName(int layer, string name) => s_Names[layer] = name;
-		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_Names[layer] ?? "" : "";
-		public static int NameToLayer(string name) => Array.IndexOf(s_Names, name);
-		public static int GetMask(params string[] names)
-		{
-			int m = 0;
-			foreach (var n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-			return m;
-		}
 	}
 
 	public struct RaycastHit
@@ -37,32 +20,26 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public Collider collider => m_Collider;
 		public Transform transform => m_Collider != null ? m_Collider.transform : null;
-		public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
 	}
 
 	public struct ContactPoint
 	{
-		internal ContactPoint(Vector3 p, Vector3 n, Collider a, Collider b) { point = p; normal = n; thisCollider = a; otherCollider = b; }
+		internal ContactPoint(Vector3 p, Vector3 n, Collider a, Collider b) { point = p; otherCollider = b; }
 		public Vector3 point { get; }
-		public Vector3 normal { get; }
-		public Collider thisCollider { get; }
 		public Collider otherCollider { get; }
 	}
 
 	public class Collision
 	{
-		internal Collision(Collider other, Vector3 relVel, ContactPoint[] contacts) { collider = other; relativeVelocity = relVel; this.contacts = contacts; }
+		internal Collision(Collider other, Vector3 relVel, ContactPoint[] contacts) { collider = other; this.contacts = contacts; }
 		public Collider collider { get; }
 		public GameObject gameObject => collider != null ? collider.gameObject : null;
-		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
 		public ContactPoint[] contacts { get; }
-		public Vector3 relativeVelocity { get; }
 	}
 
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
+		public const int DefaultRaycastLayers = -5, AllLayers = -1;
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Raycast(origin, direction, out _, maxDistance, layerMask);
@@ -71,10 +48,8 @@ namespace UnityEngine
 			var l = Cast(origin, 0f, direction, maxDistance, layerMask);
 			hitInfo = l.Count > 0 ? l[0] : default; return l.Count > 0;
 		}
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Raycast(ray.origin, ray.direction, out _, maxDistance, layerMask);
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Cast(origin, 0f, direction, maxDistance, layerMask).ToArray();
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => RaycastAll(ray.origin, ray.direction, maxDistance, layerMask);
 		public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			var l = Cast(origin, 0f, direction, maxDistance, layerMask); int n = Math.Min(l.Count, results.Length);
@@ -86,7 +61,6 @@ namespace UnityEngine
 			var l = Cast(origin, radius, direction, maxDistance, layerMask);
 			hitInfo = l.Count > 0 ? l[0] : default; return l.Count > 0;
 		}
-		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => SphereCast(ray.origin, radius, ray.direction, out hitInfo, maxDistance, layerMask);
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
 		{
 			var r = new List<Collider>();
@@ -214,6 +188,6 @@ namespace UnityEngine
 	public static partial class Engine
 	{
 		static partial void PhysicsFixedStep(float dt) { Physics.Tick(dt); Physics2D.Tick(dt); }
-		static partial void PhysicsReset() { Physics.ResetState(); Physics2D.ResetState(); LayerMask.ResetNames(); }
+		static partial void PhysicsReset() { Physics.ResetState(); Physics2D.ResetState(); }
 	}
 }

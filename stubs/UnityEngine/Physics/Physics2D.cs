@@ -5,15 +5,13 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
-	public enum CollisionDetectionMode2D { None = 0, Discrete = 0, Continuous = 1 }
-	public enum ForceMode2D { Force = 0, Impulse = 1 }
+	public enum CollisionDetectionMode2D { None = 0, Continuous = 1 }
 
 	public class Collider2D : Behaviour
 	{
 		public bool isTrigger { get; set; }
 		public Vector2 offset { get; set; }
 		public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
-		public Bounds bounds { get { Shape(out var s); var b = new Bounds(); b.SetMinMax(s.Min, s.Max); return b; } }
 		internal virtual void Shape(out PhysShape2D s) { s = new PhysShape2D { c = transform.TransformPoint(offset) }; }
 		internal bool Live => this != null && enabled && gameObject.activeInHierarchy;
 	}
@@ -55,8 +53,6 @@ namespace UnityEngine
 		public float rotation { get => transform.eulerAngles.z; set => Turn(value - transform.eulerAngles.z); }
 		Vector2 m_Dv, m_MovePos; float m_MoveRot; bool m_HasPos, m_HasRot;
 		public void MovePosition(Vector2 p) { m_MovePos = p; m_HasPos = true; }
-		public void MoveRotation(float angle) { m_MoveRot = angle; m_HasRot = true; }
-		public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force) => m_Dv += f / Math.Max(mass, 1e-7f) * (mode == ForceMode2D.Force ? Time.fixedDeltaTime : 1f);
 		void Turn(float deg) { if (deg != 0) transform.rotation = Quaternion.AngleAxis(deg, Vector3.forward) * transform.rotation; }
 
 		internal void Integrate(float dt, Vector2 gravity)
@@ -78,40 +74,23 @@ namespace UnityEngine
 	{
 		internal Collider2D m_Collider;
 		public Vector2 point { get; set; }
-		public Vector2 normal { get; set; }
-		public float distance { get; set; }
-		public float fraction { get; set; }
 		public Collider2D collider => m_Collider;
-		public Transform transform => m_Collider != null ? m_Collider.transform : null;
-		public Rigidbody2D rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
 		public static implicit operator bool(RaycastHit2D h) => h.m_Collider != null;
 	}
 
 	public struct ContactPoint2D
 	{
-		internal ContactPoint2D(Vector2 p, Vector2 n, Collider2D a, Collider2D b) { point = p; normal = n; otherCollider = a; collider = b; }
-		public Vector2 point { get; }
-		public Vector2 normal { get; }
-		public Collider2D collider { get; }
-		public Collider2D otherCollider { get; }
+		internal ContactPoint2D(Vector2 p, Vector2 n, Collider2D a, Collider2D b) { }
 	}
 
 	public class Collision2D
 	{
-		internal Collision2D(Collider2D self, Collider2D other, Vector2 relVel, ContactPoint2D[] contacts) { otherCollider = self; collider = other; relativeVelocity = relVel; this.contacts = contacts; }
-		public Collider2D collider { get; }
-		public Collider2D otherCollider { get; }
-		public GameObject gameObject => collider != null ? collider.gameObject : null;
-		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-		public Rigidbody2D otherRigidbody => otherCollider != null ? otherCollider.attachedRigidbody : null;
-		public ContactPoint2D[] contacts { get; }
-		public Vector2 relativeVelocity { get; }
+		internal Collision2D(Collider2D self, Collider2D other, Vector2 relVel, ContactPoint2D[] contacts) { }
 	}
 
 	public static class Physics2D
 	{
-		public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
+		public const int DefaultRaycastLayers = -5, AllLayers = -1;
 		public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
 		public static bool queriesHitTriggers { get; set; } = true;
 		public static bool queriesStartInColliders { get; set; } = true;
@@ -138,7 +117,7 @@ namespace UnityEngine
 				if ((!queriesHitTriggers && cols[i].isTrigger) || !sh[i].Raycast(o, d, radius, out float t, out Vector2 n)) continue;
 				if (t > maxDist || t >= bt || (t == 0 && !queriesStartInColliders)) continue;
 				bt = t;
-				best = new RaycastHit2D { m_Collider = cols[i], distance = t, normal = n, point = t == 0 ? o : o + d * t - n * radius, fraction = float.IsInfinity(maxDist) ? 0 : t / Math.Max(maxDist, 1e-9f) };
+				best = new RaycastHit2D { m_Collider = cols[i], point = t == 0 ? o : o + d * t - n * radius };
 			}
 			return best;
 		}
@@ -195,9 +174,6 @@ namespace UnityEngine
 		public bool box; public Vector2 c, u0, u1; public float e0, e1, r;
 		Vector2 U(int i) => i == 0 ? u0 : u1;
 		float E(int i) => i == 0 ? e0 : e1;
-		Vector2 Ext => box ? new Vector2(Math.Abs(u0.x) * e0 + Math.Abs(u1.x) * e1, Math.Abs(u0.y) * e0 + Math.Abs(u1.y) * e1) : new Vector2(r, r);
-		public Vector3 Min => c - Ext;
-		public Vector3 Max => c + Ext;
 		public Vector2 Closest(Vector2 p)
 		{
 			if (!box) return c;

@@ -4,7 +4,7 @@ using System;
 namespace UnityEngine
 {
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-	public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2 }
+	public enum CollisionDetectionMode { Discrete = 0, ContinuousDynamic = 2 }
 
 	public class Rigidbody : Component
 	{
@@ -35,7 +35,6 @@ namespace UnityEngine
 				default: m_Dv += f; break;
 			}
 		}
-		public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
 		public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(f), mode);
 		public void AddRelativeForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddRelativeForce(new Vector3(x, y, z), mode);
 		public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force)
@@ -49,7 +48,6 @@ namespace UnityEngine
 				default: m_Dw += t; break;
 			}
 		}
-		public void AddTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddTorque(new Vector3(x, y, z), mode);
 		public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) => AddTorque(transform.TransformDirection(t), mode);
 		public void AddRelativeTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddRelativeTorque(new Vector3(x, y, z), mode);
 		public void MovePosition(Vector3 p) { m_MovePos = p; m_HasPos = true; }

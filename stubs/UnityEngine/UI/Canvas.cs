@@ -8,7 +8,6 @@ namespace UnityEngine
 
 		public Vector2 anchorMin { get => m_AnchorMin; set { var a = anchoredPosition; m_AnchorMin = value; anchoredPosition = a; } }
 		public Vector2 anchorMax { get => m_AnchorMax; set { var a = anchoredPosition; m_AnchorMax = value; anchoredPosition = a; } }
-		public Vector2 pivot { get => m_Pivot; set { var a = anchoredPosition; m_Pivot = value; anchoredPosition = a; } }
 		public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
 
 		public Rect rect
@@ -47,10 +46,9 @@ namespace UnityEngine
 	public sealed class CanvasGroup : Behaviour
 	{
 		[SerializeField] float m_Alpha = 1f;
-		[SerializeField] bool m_Interactable = true, m_BlocksRaycasts = true, m_IgnoreParentGroups;
+		[SerializeField] bool m_Interactable = true, m_IgnoreParentGroups;
 		public float alpha { get => m_Alpha; set => m_Alpha = value; }
 		public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-		public bool blocksRaycasts { get => m_BlocksRaycasts; set => m_BlocksRaycasts = value; }
 		public bool ignoreParentGroups { get => m_IgnoreParentGroups; set => m_IgnoreParentGroups = value; }
 	}
 

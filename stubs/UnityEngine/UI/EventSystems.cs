@@ -24,9 +24,6 @@ namespace UnityEngine.EventSystems
 		GameObject m_Selected; // used only while no EventSystem exists
 		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
 		EventSystem Sys => m_EventSystem != null ? m_EventSystem : EventSystem.current;
-		public bool used { get; private set; }
-		public void Use() { used = true; }
-		public void Reset() { used = false; }
 		public GameObject selectedObject
 		{
 			get { var es = Sys; return es != null ? es.currentSelectedGameObject : m_Selected; }
@@ -36,16 +33,10 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+		public enum InputButton { Left = 0 }
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-		public GameObject pointerEnter, pointerPress, rawPointerPress, pointerDrag;
-		public int pointerId;
-		public Vector2 position, delta, pressPosition;
-		public float clickTime;
-		public int clickCount;
-		public bool eligibleForClick, dragging;
+		public GameObject pointerDrag;
 		public InputButton button;
-		public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
 	}
 
 	public class EventSystem : UIBehaviour
@@ -60,12 +51,9 @@ namespace UnityEngine.EventSystems
 			set { int i = s_Systems.IndexOf(value); if (i > 0) { s_Systems.RemoveAt(i); s_Systems.Insert(0, value); } }
 		}
 		public GameObject currentSelectedGameObject => m_Selected;
-		public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, new BaseEventData(this)); }
 		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { m_Selected = selected; }
-		// Unity answers from the input module's raycasts; headless, the host says whether the pointer is over UI.
+		// Unity answers from the input module's raycasts.
 		public bool IsPointerOverGameObject() => s_PointerOver;
-		public bool IsPointerOverGameObject(int pointerId) => s_PointerOver;
-		public static void SetPointerOverGameObject(bool over) { s_PointerOver = over; }
 
 		protected virtual void OnEnable() { if (!s_Systems.Contains(this)) s_Systems.Add(this); }
 		protected virtual void OnDisable() { s_Systems.Remove(this); }
@@ -122,15 +110,6 @@ namespace UnityEngine.EventSystems
 		{
 			for (var t = root == null ? null : root.transform; t != null; t = t.parent)
 				if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
-			return null;
-		}
-
-		public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler => Handlers<T>(go).Count > 0;
-
-		public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-		{
-			for (var t = root == null ? null : root.transform; t != null; t = t.parent)
-				if (CanHandleEvent<T>(t.gameObject)) return t.gameObject;
 			return null;
 		}
 	}

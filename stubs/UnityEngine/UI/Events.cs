@@ -8,7 +8,6 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	// One inspector-wired call: target object + method name (kept as data so Instantiate remaps the target onto the copy).
 	[Serializable]
@@ -30,9 +29,7 @@ namespace UnityEngine.Events
 		List<PersistentCall> Persistent => m_PersistentCalls ?? (m_PersistentCalls = new List<PersistentCall>());
 
 		protected void AddCall(Delegate d) { if (d != null) Calls.Add(d); }
-		protected void RemoveCall(Delegate d) { Calls.RemoveAll(c => c.Equals(d)); }
 		public void RemoveAllListeners() { Calls.Clear(); }
-		public int GetPersistentEventCount() => Persistent.Count;
 
 		// Host side: what the inspector wires (a method of a UnityEngine.Object), optionally with a fixed argument.
 		protected void AddPersistent(Delegate d, bool dynamic, bool hasArg, object arg)
@@ -84,7 +81,6 @@ namespace UnityEngine.Events
 	{
 		public UnityEvent() { }
 		public void AddListener(UnityAction call) { AddCall(call); }
-		public void RemoveListener(UnityAction call) { RemoveCall(call); }
 		public void AddPersistentListener(UnityAction call) { AddPersistent(call, false, false, null); }
 		public void Invoke() { InvokePersistent(new object[0]); foreach (var c in RuntimeCalls<UnityAction>()) c(); }
 	}
@@ -94,7 +90,6 @@ namespace UnityEngine.Events
 	{
 		public UnityEvent() { }
 		public void AddListener(UnityAction<T0> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 		public void AddPersistentListener(UnityAction<T0> call) { AddPersistent(call, true, false, null); }
 		public void Invoke(T0 arg0) { InvokePersistent(new object[] { arg0 }); foreach (var c in RuntimeCalls<UnityAction<T0>>()) c(arg0); }
 	}

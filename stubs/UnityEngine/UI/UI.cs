@@ -19,8 +19,6 @@ namespace UnityEngine.UI
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		[SerializeField] bool m_Maskable = true;
-		public bool maskable { get => m_Maskable; set => m_Maskable = value; }
 	}
 
 	public class Text : MaskableGraphic
@@ -40,7 +38,6 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour, IPointerDownHandler
 	{
 		[SerializeField] bool m_Interactable = true;
-		public bool interactable { get => m_Interactable; set => m_Interactable = value; }
 		// Interactable unless switched off here or by an enabled CanvasGroup above (up to one that ignores its parents).
 		public virtual bool IsInteractable()
 		{
@@ -98,7 +95,6 @@ namespace UnityEngine.UI
 		[SerializeField] float m_MinValue = 0f, m_MaxValue = 1f, m_Value;
 		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 		public SliderEvent onValueChanged { get => m_OnValueChanged ?? (m_OnValueChanged = new SliderEvent()); set => m_OnValueChanged = value; }
-		public float minValue { get => m_MinValue; set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value); } }
 		public float maxValue { get => m_MaxValue; set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value); } }
 		public virtual float value { get => m_Value; set => Set(value); }
 		void Set(float v)
@@ -112,14 +108,13 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable
 	{
-		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+		public enum ContentType { Standard, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Pin }
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
 		[SerializeField] string m_Text = "";
 		[SerializeField] int m_CharacterLimit;
 		[SerializeField] ContentType m_ContentType;
 		[SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 		public OnChangeEvent onValueChanged { get => m_OnValueChanged ?? (m_OnValueChanged = new OnChangeEvent()); set => m_OnValueChanged = value; }
-		public ContentType contentType { get => m_ContentType; set => m_ContentType = value; }
 		public int characterLimit { get => m_CharacterLimit; set => m_CharacterLimit = Math.Max(0, value); }
 		// Setting the text applies the content type's character rules and the character limit.
 		public string text
