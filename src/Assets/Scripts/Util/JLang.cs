@@ -17,14 +17,10 @@ public static class JLang {
 
 	//긴 글 (설명 등)
 	[Serializable]
-	public class LongData {
-		public string en, ko;
-
+	public class LongData : Data {
 		public LongData() {
 		}
-		public LongData(string _en, string _ko) {
-			en = _en;
-			ko = _ko;
+		public LongData(string _en, string _ko) : base(_en, _ko) {
 		}
 	}
 
@@ -45,10 +41,6 @@ public static class JLang {
 	}
 
 	public static string ToStr(this Data _data) {
-		return Get(_data.en, _data.ko);
-	}
-
-	public static string ToStr(LongData _data) {
-		return Get(_data.en, _data.ko);
+		return Get(_data);
 	}
 }
