@@ -68,6 +68,7 @@ namespace Host
 			Set(li, "ctrlUi", UiControl());
 
 			var pawn = go.AddComponent<global::PawnHuman>();
+			pawn.isExposeInPlayerList = true;
 			pawn.statRs = new List<StatR> {
 				new StatR { t = StatType.Hp, i = 100 }, new StatR { t = StatType.HpRegen },
 				new StatR { t = StatType.Stamina, i = 100 }, new StatR { t = StatType.StaminaRegen, i = 10 } };

@@ -214,12 +214,12 @@ public class UiMark : MonoBehaviour
                     return;
                 }
 
+                losAng = Vector3.Angle(localCtrl.tr.forward, targetTr.position - localCtrl.tr.position);
                 if (cv.alpha <= 0.01f)
                     return;
 
                 rangeOn = false;
                 localPoint = camTr.InverseTransformPoint(targetTr.position);
-                losAng = Vector3.Angle(localCtrl.tr.forward, targetTr.position - localCtrl.tr.position);
 
                 rangeOn = (localPoint.z > 0) && (losAng < 18f);
                 

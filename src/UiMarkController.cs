@@ -48,6 +48,7 @@ public class UiMarkController : MonoBehaviour
 
     void OnDestroy()
     {
+        LockOnMark.uiMark_enemies.Remove(uiMark);
         if (uiMark)
             Destroy(uiMark.gameObject);
     }

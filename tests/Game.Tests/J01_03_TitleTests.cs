@@ -165,6 +165,9 @@ public class TitleTests
 		Assert.True(PhotonNetwork.inRoom);
 		Assert.IsType<PawnHuman>(GameManager.ins.localCtrl);
 		Assert.Equal("Hero", ((Pawn)GameManager.ins.localCtrl).s.name);
+		Input.SetKey(KeyCode.Escape, true);
+		Engine.Step();
+		Assert.Equal("0K/0D", Object.FindObjectOfType<UiPlayerLi>().txt_playerDescirption.text);
 		Assert.Empty(Engine.exceptions);
 	}
 

@@ -82,11 +82,11 @@ public class QuestItemStatTests
 		Engine.Run(3);
 		Assert.Equal("Send", state.text);
 		w.smith.OnInteract(w.pawn);
-		Build.Click(w.jui.ui.rt_select.Find("popup/sr/content").GetChild(1).gameObject);
 		Engine.Run(3);
 		Assert.True(w.pawn.s.questSs[0].isCompleted);
 		Assert.Equal(50, w.pawn.s.gold);
 		Assert.Empty(w.elder.interactions);
+		Assert.Empty(w.smith.interactions);
 		Assert.Equal("Done\n\nThanks\n\n Gold +50\n Exp +10", w.jui.ui.root_popupOk.Find("txt_msg").GetComponent<UnityEngine.UI.Text>().text);
 		Assert.Contains("\"isCompleted\":true", PlayerPrefs.GetString("userS"));
 		Assert.Empty(Engine.exceptions);

@@ -183,6 +183,7 @@ public class HudTests
 	public void J19_LockOnLocksTargetInConeAndLetsGo()
 	{
 		var mm = Marks(UiMark.Mode.Flight, out var cam, out var me);
+		var side = Actor("side", "Hostile", new Vector3(-100, 0, 0));
 		var foe = Actor("foe", "Hostile", new Vector3(0, 0, 100));
 		var lm = Build.LockOnMark(mm.transform.parent, cam.transform);
 		var txt = (Text)Build.Get(lm, "txt_lockOnInfo");
@@ -216,6 +217,14 @@ public class HudTests
 		Object.Destroy(foe.gameObject);
 		Engine.Run(0.04f);
 		Assert.Equal(LockOnMark.State.Deactivated, lm.state);
+		// a hidden mark behind is not in the cone; the dead foe's mark is not picked over a live one
+		mm.uiMarks[UiMark.Type.Enemy].isShowAlways = false;
+		Actor("behind", "Hostile", new Vector3(0, 0, -100));
+		Engine.Run(0.3f);
+		Assert.Equal(LockOnMark.State.Deactivated, lm.state);
+		side.transform.position = new Vector3(0, 0, 100);
+		Engine.Run(0.12f);
+		Assert.Equal(LockOnMark.State.Activated, lm.state);
 
 		var j1 = new[] { 0, 1 }.Select(i => Build.Go("line" + i).AddComponent<JLine1>()).ToArray();
 		foreach (var j in j1) j.lr = j.gameObject.AddComponent<LineRenderer>();
@@ -365,7 +374,7 @@ public class HudTests
 		(row.img_faction, row.img_playerState) = (I("faction", row), I("state", row));
 		var bot = Build.Go("bot", null, false);
 		bot.AddComponent<PhotonView>().viewID = 5;
-		var pawn = bot.AddComponent<Pawn>();
+		var pawn = bot.AddComponent<PawnHuman>();
 		bot.AddComponent<UiMarkController>().displayedName = "Bot";
 		bot.SetActive(true);
 		bot.SetActive(false);

@@ -426,11 +426,13 @@ public class HumanPawnTests
 		Assert.False(victim.shieldBoxCol.gameObject.activeSelf);
 
 		var props = PhotonNetwork.player.CustomProperties;
+		var gold = pawn.s.gold;
 		for (int i = 0; i < 2; i++)
 			victim.OnHit(new DmgInfo { dmg = 50, from = pawn, offensePoint = 100 });
 		Assert.Equal(Controllable.State.Dead, victim.state);
 		Assert.Equal("You killed Guard\n Gold +100\n Exp +100", Jui.ins.ui.txt_gameMsg.text);
 		Assert.Equal(1, props["kills"]);
+		Assert.Equal((gold + 100, 1, 0), (pawn.s.gold, pawn.s.kills, victim.s.kills));
 		Assert.Equal(1, victim.s.deaths);
 		pawn.OnHit(new DmgInfo { dmg = 500 });
 		Assert.Equal(1, props["deaths"]);

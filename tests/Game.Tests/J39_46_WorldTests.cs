@@ -414,8 +414,8 @@ public class WorldTests
 		var debris = pool.transform.FindChild("p_debris");
 		Assert.Equal(3, debris.childCount);
 		Assert.True(debris.GetChild(0).gameObject.activeSelf);
-		Engine.Run(3f);
-		Assert.All(Enumerable.Range(0, 3), i => Assert.False(debris.GetChild(i).gameObject.activeSelf));
+		System.Action returned = () => { Engine.Run(3f); Assert.All(Enumerable.Range(0, 3), i => Assert.False(debris.GetChild(i).gameObject.activeSelf)); };
+		returned();
 
 		crate.OnHit(new DmgInfo { dmg = 50 });
 		crate.OnHit(new DmgInfo { dmg = 50 });
@@ -423,6 +423,7 @@ public class WorldTests
 		Assert.Equal(1, pool.transform.FindChild("p_destroyFx").childCount);
 		Engine.Step();
 		Assert.True(crate == null);
+		returned();
 
 		var prefab = Build.Prefab("crateNet");
 		prefab.AddComponent<PhotonView>();

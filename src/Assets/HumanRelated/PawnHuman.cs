@@ -129,6 +129,7 @@ public class PawnHuman : Pawn {
         aSource = GetComponent<AudioSource>();
         anim = GetComponentInChildren<Animator>();
         localInput = GetComponent<LocalInput>();
+        uiMarkCtrl = GetComponent<UiMarkController>();
         capsuleCol = GetComponent<CapsuleCollider>();
     }
     float t4;
@@ -961,9 +962,9 @@ public class PawnHuman : Pawn {
                     "\n Gold +" + gold_ + "\n Exp +" + exp_,
                     Color.red
                 );
-                s.gold += gold_;
-                s.exp += exp_;
-                s.kills++;
+                User.ins.pawn.s.gold += gold_;
+                User.ins.pawn.s.exp += exp_;
+                User.ins.pawn.s.kills++;
                 PhotonNetwork.player.CustomProperties["kills"] = (int)PhotonNetwork.player.CustomProperties["kills"] + 1;
             }
             if (pView.isMine) {

@@ -64,7 +64,7 @@ public class Destroyable : Actor, IDestroyable
         if (destroyedGoIdx < lastDestroyedGoIdx)
         {
             Destroy(destroyedGos[lastDestroyedGoIdx]);
-            StartCoroutine("IEnum_burstDebris");
+            PoolManager.ins.StartCoroutine(IEnum_burstDebris());
             if (destroyedGoIdx >= 0)
             {
                 destroyedGos[destroyedGoIdx].SetActive(true);

@@ -208,6 +208,7 @@ public class QuestManager : BaseBehavior<FullInspector.FullSerializerSerializer>
 			}
 
 			this.uiMarkCtrl_objective.gameObject.SetActive( false );
+			_targetItr.interactions.Remove( interaction );
 		};
 		
 		_targetItr.interactions.Add( interaction );
@@ -376,6 +377,7 @@ public class QuestManager : BaseBehavior<FullInspector.FullSerializerSerializer>
 				UiQuest.ins.ShowQuestPopup( UiQuest.QuestPopupMode.Complete, null, pawn, _quest );
 			}
 			this.uiMarkCtrl_objective.gameObject.SetActive( false );
+			_targetItr.interactions.Remove( interaction );
 
 			print( "폰 thing에서 아이템 제거..." );
 			
