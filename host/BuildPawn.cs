@@ -29,7 +29,7 @@ namespace Host
 			go.AddComponent<AudioSource>();
 
 			var bodyGo = Go("body", tr);
-			bodyGo.AddComponent<Animator>();
+			bodyGo.AddComponent<Animator>().AddBehaviour("Jump", new SetTJump { tJump = 0.5f }); // as the controller asset binds it
 			var body = bodyGo.AddComponent<BodyHumanTps>();
 			var snd = body.sound;
 			snd.swim = new AudioClip("swim");

@@ -29,8 +29,8 @@ public static class PhotonNetwork
 	public static bool inRoom { get { return state == State.Room; } }
 	public static Room room { get { return inRoom ? current : null; } }
 	public static bool isMasterClient { get { return offline || inRoom && current.masterClientId == player.ID; } }
-	public static int countOfPlayers { get { return connected && !offline ? 1 : 0; } }
-	public static int countOfPlayersInRooms { get { return inRoom && !offline ? 1 : 0; } }
+	public static int countOfPlayers { get { return connected && !offline ? countOfPlayersInRooms + (current == null ? 1 : 0) : 0; } }
+	public static int countOfPlayersInRooms { get { return connected && !offline ? rooms.Sum(r => r.playerCount) : 0; } }
 	public static double time { get { return offline ? Time.time : connected ? (double)(Time.realtimeSinceStartup - connectedAt) : 0d; } }
 
 	public static bool offlineMode
@@ -123,7 +123,7 @@ public static class PhotonNetwork
 	static void Enter(Room r, bool created)
 	{
 		current = r;
-		r.playerCount = 1;
+		r.playerCount++;
 		player.ID = offline ? 1 : ++r.lastActor;
 		r.masterClientId = player.ID;
 		state = State.Room;
@@ -161,10 +161,10 @@ public static class PhotonNetwork
 		});
 	}
 
-	// Leaving a room destroys what was network-instantiated in it (PUN's autoCleanUpPlayerObjects).
+	// Leaving a room destroys what was network-instantiated in it (PUN's autoCleanUpPlayerObjects); the other players stay in it.
 	static void Cleanup()
 	{
-		if (current != null) current.playerCount = 0;
+		if (current != null) current.playerCount--;
 		current = null;
 		others.Clear();
 		foreach (var g in spawned) if (g) UnityEngine.Object.Destroy(g);

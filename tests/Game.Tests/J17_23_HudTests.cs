@@ -409,6 +409,12 @@ public class HudTests
 		Assert.Equal("Status >>\nPlayer in Server : 1\nPlayer on Gaming : 0\nSever : " + PhotonHandler.BestRegionCodeInPreferences, server.txt_info.text);
 		Engine.Run(0.7f);
 		Assert.True(buffIcon == null);
+		PhotonNetwork.CreateRoom("R", null, null);
+		Engine.Step();
+		PhotonNetwork.JoinRemotePlayer("Eve");
+		PhotonNetwork.LeaveRoom();
+		Engine.Run(1.5f);
+		Assert.StartsWith("Status >>\nPlayer in Server : 2\nPlayer on Gaming : 1\n", server.txt_info.text);
 		Assert.Empty(Engine.exceptions);
 	}
 

@@ -192,12 +192,17 @@ public class HumanPawnTests
 		Engine.Reset();
 		var pawn = LocalHuman();
 		Ground(Vector3.zero, new Vector3(20, 1, 20));
-		pawn.localInput.enabled = false;
 		Engine.Step();
-
-		pawn.Jump();
+		Input.SetKey(KeyCode.Space, true);
+		Engine.Step();
+		Input.SetKey(KeyCode.Space, false);
 		Assert.Equal("Jump", pawn.anim.currentState);
 		Assert.Equal(7f, pawn.rg.velocity.y, 3);
+		Engine.Run(0.3f);
+		Assert.InRange(pawn.rg.position.y, 1.5f, 1.8f);
+		Engine.Run(1.5f);
+		pawn.localInput.enabled = false;
+		Engine.Step();
 		var wall = Box(new Vector3(0, 1.5f, 0.8f), new Vector3(2, 3, 0.2f));
 		pawn.Jump();
 		Assert.Equal("Climb2m", pawn.anim.currentState);
@@ -249,8 +254,6 @@ public class HumanPawnTests
 
 		new SetHeight { height = 1f }.OnStateEnter(pawn.anim, default, 0);
 		Assert.Equal(1f, pawn.GetComponent<CapsuleCollider>().height);
-		new SetTJump { tJump = 2f }.OnStateEnter(pawn.anim, default, 0);
-		Assert.Equal(2f, pawn.anim.GetFloat(AnimParam.tJump));
 		var layer1 = new SetLayer1Weight { targetWeight = 0.7f, spineLookFactor = 0.5f, tDamp = 50f };
 		pawn.anim.SetInteger(AnimParam.type, 3);
 		layer1.OnStateEnter(pawn.anim, default, 1);

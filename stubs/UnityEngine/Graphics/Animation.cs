@@ -17,7 +17,7 @@ namespace UnityEngine
 	{
 	}
 
-	// Unity calls these from the state machine of the controller; here the host calls them.
+	// Unity calls these from the state machine of the controller; here the Animator calls those the host bound to a state (Animator.AddBehaviour).
 	public abstract class StateMachineBehaviour : ScriptableObject
 	{
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
@@ -48,9 +48,10 @@ namespace UnityEngine
 			public Dictionary<int, bool> bools = new Dictionary<int, bool>();
 			public Dictionary<int, float> lengths = new Dictionary<int, float>();
 			public List<LayerState> layers = new List<LayerState>();
+			public Dictionary<int, List<StateMachineBehaviour>> behaviours = new Dictionary<int, List<StateMachineBehaviour>>();
 			public Params Copy(Animator a)
 			{
-				var p = new Params { owner = a, floats = new Dictionary<int, float>(floats), ints = new Dictionary<int, int>(ints), bools = new Dictionary<int, bool>(bools), lengths = new Dictionary<int, float>(lengths) };
+				var p = new Params { owner = a, floats = new Dictionary<int, float>(floats), ints = new Dictionary<int, int>(ints), bools = new Dictionary<int, bool>(bools), lengths = new Dictionary<int, float>(lengths), behaviours = behaviours };
 				foreach (var l in layers) p.layers.Add(l.Clone());
 				return p;
 			}
@@ -89,14 +90,26 @@ namespace UnityEngine
 		public float GetLayerWeight(int layerIndex) => layerIndex == 0 ? 1f : L(layerIndex).weight;
 		public void SetLayerWeight(int layerIndex, float weight) { if (layerIndex != 0) L(layerIndex).weight = weight; }
 
+		// Host side (not Unity API): a behaviour on a state, as the controller asset binds it; entering, updating and leaving that state call it.
+		public void AddBehaviour(string stateName, StateMachineBehaviour behaviour)
+		{
+			int h = StringToHash(stateName);
+			if (!P.behaviours.TryGetValue(h, out var list)) P.behaviours[h] = list = new List<StateMachineBehaviour>();
+			list.Add(behaviour);
+		}
+		List<StateMachineBehaviour> Behaviours(LayerState l) => l.playing && P.behaviours.TryGetValue(l.hash, out var list) ? list : new List<StateMachineBehaviour>();
+
 		void Enter(int hash, int layer, float nTime, bool restart)
 		{
 			var l = L(layer);
 			bool same = l.playing && l.hash == hash;
+			if (layer < 0) layer = 0;
+			if (restart || !same) { var info = GetCurrentAnimatorStateInfo(layer); foreach (var b in Behaviours(l)) b.OnStateExit(this, info, layer); }
 			l.hash = hash; l.playing = true;
 			l.length = P.lengths.TryGetValue(hash, out var len) && len > 0f ? len : 1f;
 			if (!float.IsNegativeInfinity(nTime)) l.time = nTime;
 			else if (restart || !same) l.time = 0f;
+			if (restart || !same) foreach (var b in Behaviours(l)) b.OnStateEnter(this, GetCurrentAnimatorStateInfo(layer), layer);
 		}
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Enter(stateNameHash, layer, normalizedTime, false);
@@ -115,6 +128,7 @@ namespace UnityEngine
 		public void Update(float deltaTime)
 		{
 			foreach (var l in P.layers) if (l.playing) l.time += deltaTime * speed / l.length;
+			for (int i = 0; i < P.layers.Count; i++) foreach (var b in Behaviours(P.layers[i])) b.OnStateUpdate(this, GetCurrentAnimatorStateInfo(i), i);
 		}
 		// Unity evaluates an enabled Animator once per frame after the scripts' Update
 		void LateUpdate() { Update(Time.deltaTime); }
