@@ -1,5 +1,6 @@
 // The start: Unity's part of starting the game, headless. Loads "1_title", runs frames, and for each line of standard
-// input clicks the active button of that name, runs 3 s of frames and prints the screen; ends with the input.
+// input clicks the active button of that name ("type TEXT" types TEXT into the active input field, "key NAME" holds that
+// KeyCode for one frame), runs 3 s of frames and prints the screen; ends with the input.
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -19,7 +20,10 @@ namespace Host
 			{
 				if ((line = line.Trim()) == "") continue;
 				Console.WriteLine("> " + line);
-				if (!Build.Press(line)) Console.WriteLine("no active button named " + line);
+				var field = line.StartsWith("type ") ? UnityEngine.Object.FindObjectOfType<UnityEngine.UI.InputField>() : null;
+				if (field) field.text = line.Substring(5);
+				else if (line.StartsWith("key ") && Enum.TryParse(line.Substring(4), out KeyCode key)) { Input.SetKey(key, true); Engine.Step(); Input.SetKey(key, false); }
+				else if (!Build.Press(line)) Console.WriteLine("no active button named " + line);
 				Engine.Run(3f);
 				Show();
 			}
