@@ -14,6 +14,8 @@ public class RideTurret : Ride {
     }
 
     void Start(){
+        isLocal = IsLocal ();
+        SlotItemStatic.LinkPrefab (s.thingSs, this);
         btnThings [0].InitInstance (this, btnThings [0].s);    
     }
 

@@ -242,22 +242,37 @@ public class VehicleTests
 		Kit.VehicleWorld();
 		var target = Kit.Plane("target", new Vector3(0, 0, 50), false);
 		target.gameObject.SetActive(true);
-		var rt = Kit.RideTurret(Vector3.zero, Thing.Type.Missile, Kit.Ammo(), (StatType.Power, 30), (StatType.AccuracyFactor, 0), (StatType.HeatCapa, 2), (StatType.HeatDelay, 1));
+		var ammo = Kit.Ammo();
+		var rt = Kit.RideTurret(Vector3.zero, Thing.Type.Missile, ammo, (StatType.Power, 30), (StatType.AccuracyFactor, 0), (StatType.MagCapa, 8), (StatType.ReloadTime, 1));
+		var mag = new ActorData { type = ActorData.Type.AmmoInMag, val = 8 };
+		rt.btnThings[0].s.datas.Add(mag);
 		rt.gameObject.SetActive(true);
 		Engine.Run(0.1f);
-		var heat = rt.btnThings[0].s.stats.Get(StatType.HeatCapa);
 		for (int i = 0; i < 4; i++) rt.ToggleBtnSlotItem(0, true, target);
 		var locked = (List<Shot>)Build.Get(target, "lockedOnShots");
 		Assert.Equal(4, locked.Count);
 		Assert.Same(target, Dmg(locked[0]).to);
-		Assert.Equal(4, heat.c);
+		Assert.Equal(0, mag.val);
+		Assert.Equal(8, Object.FindObjectsOfType<Bullet>().Length);
 		Engine.Run(0.25f);
-		Assert.Equal("H", CrossHair.ins.txt_ammo.text);
+		Assert.Equal("R", CrossHair.ins.txt_ammo.text);
 		Assert.Null(rt.ToggleBtnSlotItem(0, true, target));
 		Engine.Run(1f);
-		Assert.Equal("", CrossHair.ins.txt_ammo.text);
+		Assert.Equal("8", CrossHair.ins.txt_ammo.text);
 		Assert.NotNull(rt.ToggleBtnSlotItem(0, true, target));
 		Assert.Equal(5, locked.Count);
+
+		var gun = Kit.RideTurret(new Vector3(5, 0, 0), Thing.Type.AutomaticRifle, ammo, (StatType.Power, 5), (StatType.AtkInterval, 0.05f), (StatType.AccuracyFactor, 0), (StatType.HeatCapa, 3), (StatType.HeatDelay, 1));
+		gun.gameObject.SetActive(true);
+		gun.localInput.Activate(gun, false);
+		Engine.Run(0.1f);
+		var heat = gun.btnThings[0].s.stats.Get(StatType.HeatCapa);
+		UiControl.ins.Toggle_btn0_0(true);
+		Engine.Run(0.5f);
+		Assert.Equal("", CrossHair.ins.txt_ammo.text);
+		Engine.Run(0.3f);
+		Assert.Equal("H", CrossHair.ins.txt_ammo.text);
+		Assert.Equal(4, heat.c);
 		Assert.Empty(Engine.exceptions);
 	}
 

@@ -17,7 +17,7 @@ static partial class Kit
 
 	public static List<StatS> Stats(params (StatType t, float c)[] st)
 	{
-		return st.Select(x => new StatS { t = x.t, c = x.c, m = x.c }).ToList();
+		return st.Select(x => new StatS { t = x.t, c = x.c }).ToList();
 	}
 
 	/// <summary>An ammo item (Resources and ResourceManager under "ammo") whose shot prefab is a Bullet.</summary>
@@ -142,13 +142,14 @@ static partial class Kit
 		return t;
 	}
 
-	/// <summary>A manned turret (inactive, local) with y/x axis roots and its weapon (Resources-free child) on button 0.</summary>
+	/// <summary>A manned turret (inactive, local) with y/x axis roots, its weapon (Resources-free child) on button 0 and its ammo item.</summary>
 	public static RideTurret RideTurret(Vector3 pos, Thing.Type type, Ammo ammo, params (StatType, float)[] stats)
 	{
 		var t = Vehicle("rideTurret", pos, true).AddComponent<global::RideTurret>();
 		t.yAxisRoot = Build.Go("y", t.transform).transform;
 		t.xAxisRoot = Build.Go("x", t.yAxisRoot).transform;
 		t.btnThings = new List<Thing> { Gun("gun", t.xAxisRoot, type, ammo, stats) };
+		if (ammo) t.s.thingSs.Add(ItemS(ammo.s.path, 1000, -1, 0));
 		return t;
 	}
 

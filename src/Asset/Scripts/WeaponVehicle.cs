@@ -157,6 +157,7 @@ public class WeaponVehicle : WeaponBase {
     IEnumerator IEnum_checkHeat(StatS _heatDelay) {
         yield return null;
         yield return null;
+        heatCapa.m = heatCapa.c;
         heatCapa.c = 0f;
         float heatCapaModiReverse = 1f / heatCapa.m;
         CrossHair.ins.txt_ammo.text = string.Empty;
