@@ -99,7 +99,11 @@ public class InventoryUiTests
 	static Pawn Npc(params SlotItemS[] items)
 	{
 		var go = Build.Go("Smith", null, false);
-		go.AddComponent<Interactable>();
+		go.layer = 20;
+		go.transform.SetParent(User.ins.pawn.localInput.currentCam.camTr, false);
+		go.transform.localPosition = Vector3.forward;
+		go.AddComponent<BoxCollider>();
+		go.AddComponent<Interactable>().interactions.Add(new Interaction.Transaction { type = UiPlayer.Type.Transaction });
 		var npc = go.AddComponent<Pawn>();
 		npc.fullName = Kit.D("Smith");
 		npc.s = Build.StartingPawn("Smith");
@@ -120,7 +124,9 @@ public class InventoryUiTests
 		var npc = Npc(Build.ItemS(Kit.BreadPath, 2000), Build.ItemS(Kit.RiflePath, 2000));
 		var up = UiPlayer.ins;
 		var d = UiSlotItemDetail.ins.r;
-		new Interaction.Transaction { type = UiPlayer.Type.Transaction }.Start(npc.GetComponent<Interactable>(), pawn);
+		Engine.Run(0.4f);
+		Build.Click(UiControl.ins.r.interactBtn);
+		Engine.Run(0.2f);
 		Assert.Equal("Smith 500G Things/Bread 10000000 100G", up.r.txt_othersName.text + " " + up.r.txt_othersGold.text + " " + up.selectedUSI.slotItemS.path + " " + Btns() + " " + d.txt_buyPrice.text);
 		Kit.Drag(Kit.Usi(Kit.BreadPath), up.uiSlots[1000].gameObject);
 		Assert.False(Jui.ins.ui.cg_yesNoPopup.gameObject.activeSelf);
@@ -145,18 +151,26 @@ public class InventoryUiTests
 		Assert.Equal("00000001", Btns());
 		Build.Click(up.uiSlots[1000].items[0].gameObject);
 		Assert.Equal("00000010", Btns());
+		pawn.UseSlotItem(pawn.slots[1].slotItem);
+		Engine.Run(1f);
 		UiPlayer.ins.Show(UiPlayer.Type.Transaction, npc);
 		Engine.Step();
+		Assert.False(Kit.Usi(Kit.DashPath).gameObject.activeSelf);
+		Kit.Drag(up.uiSlots[1000].items.First(u => u.slotItemS.path == Kit.RiflePath), up.uiSlots[2000].gameObject);
+		Answer(true);
+		Assert.True(pawn.slots[1].slotItem == null && !pawn.slots[1].shortCutBtn.transform.Find("txt_name").gameObject.activeSelf);
+		Engine.Run(1f);
+		Assert.Equal("120:Hand0,Bread1000,Bread1000 / 530:Rifle2000,Rifle2000", Lists(pawn, npc));
 
 		Kit.Drag(up.uiSlots[1000].items.First(u => u.slotItemS.path == Kit.BreadPath), up.uiSlots[2000].gameObject);
 		Assert.Equal("Do you want to sell it at 70G?", Popup());
 		Answer(true);
-		Assert.Equal("120:Hand0,Rifle1,Bread1000 / 600:Rifle2000,Bread2000", Lists(pawn, npc));
+		Assert.Equal("190:Hand0,Bread1000 / 460:Rifle2000,Rifle2000,Bread2000", Lists(pawn, npc));
 		Build.Click(up.uiSlots[1000].items.First(u => u.slotItemS.path == Kit.BreadPath).gameObject);
 		Assert.Equal("01000000 70G", Btns() + " " + d.txt_sellPrice.text);
 		d.btn_sell.onClick.Invoke();
 		Answer(true);
-		Assert.Equal("190:Hand0,Rifle1 / 600:Rifle2000,Bread2000,Bread2000", Lists(pawn, npc));
+		Assert.Equal("260:Hand0 / 390:Rifle2000,Rifle2000,Bread2000,Bread2000", Lists(pawn, npc));
 		Build.Click(up.uiSlots[2000].items[2].gameObject);
 		Assert.Equal("10000000", Btns());
 		NoErrors();
@@ -178,7 +192,7 @@ public class InventoryUiTests
 		Answer(true);
 		Assert.Contains("upgrade!", Engine.logs);
 		d.btn_repair.onClick.Invoke();
-		Assert.Equal(50, pawn.s.gold);
+		Assert.Equal(140, pawn.s.gold);
 		Assert.Contains("Condition : 100% (100/100)", d.txt_stat.text);
 		pawn.s.gold = 10;
 		d.btn_upgrade.onClick.Invoke();
@@ -214,9 +228,12 @@ public class InventoryUiTests
 	public void J15_SkillSocketsOnWeapons()
 	{
 		Engine.Reset();
-		var pawn = Kit.InventoryHuman();
+		var rifle2 = Kit.Priced(Build.ItemS(Kit.RiflePath, 1000));
+		rifle2.socketeds.AddRange(new[] { "", "" });
+		var pawn = Kit.InventoryHuman(rifle2);
 		var up = UiPlayer.ins;
 		up.Show(UiPlayer.Type.Skill);
+		Engine.Step();
 		var lis = up.r.root_uiSkillLis.GetComponentsInChildren<UiSkillLi>();
 		var rifle = pawn.slots[1].slotItem;
 		var skills = pawn.slots.FindAll(x => x.type == Slot.Type.ActiveSkill);
@@ -240,6 +257,13 @@ public class InventoryUiTests
 		Assert.Equal("Dash", T(skills[0].shortCutBtn, "txt_name"));
 		Kit.Drag(lis[1].slots[0], null);
 		Assert.Equal(",|00|00", Sockets());
+		up.SetInvenType(UiPlayer.Type.Invetory);
+		Kit.Drag(up.uiSlots[1000].items.First(u => u.slotItemS == rifle2), up.uiSlots[1].gameObject);
+		Engine.Run(1f);
+		up.SetInvenType(UiPlayer.Type.Skill);
+		Engine.Step();
+		Kit.Drag(dash, up.r.root_uiSkillLis.GetComponentsInChildren<UiSkillLi>()[1].slots[0].gameObject);
+		Assert.Equal(Kit.DashPath + ",", string.Join(",", rifle2.socketeds));
 		NoErrors();
 	}
 

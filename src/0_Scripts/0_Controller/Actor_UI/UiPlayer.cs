@@ -166,6 +166,8 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
             case Type.Safe:
             case Type.Transaction:
                 canDragUSI = true;
+                for (int i = 0; i < uiSlotItems_player.Count; i++)
+                    uiSlotItems_player[i].gameObject.SetActive(!(uiSlotItems_player[i].slotItemS.p is Skill));
                 ToggleSubPopup(false, false, true, false, true, false, false);
                 SetSubPopup_others();
                 SelectInitUiSlotItem();
@@ -184,6 +186,7 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
                 canDragUSI = true;
                 for (int i = 0; i < uiSlotItems_player.Count; i++)
                     uiSlotItems_player[i].gameObject.SetActive(uiSlotItems_player[i].slotItemS.p is Skill);
+                SetSubpopup_skill(playerPawn.slots.FindAll(x => x.type == Slot.Type.HandR || x.type == Slot.Type.WeaponA || x.type == Slot.Type.WeaponB));
 
                 r.sr_uiSlotLis.verticalNormalizedPosition = 1;
 
@@ -474,13 +477,15 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
             float price = slotItemS.price.c * 0.7f;
             string PopupText_eng = "Do you want to sell it at " + price.ToString("N0") + "G?";
             string PopupText_kr = price.ToString("N0") + "G에 판매합니다. 계속 진행하시겠습니다.";
+            int uiSlotIdx = slotItemS.uiSlotIdx;
             Jui.ins.ShowPopupYesNo(JLang.Get(PopupText_eng, PopupText_kr), () =>
             {
-                if (slotItemS.uiSlotIdx < _seller.slots.Count) _seller.slots[slotItemS.uiSlotIdx].slotItem = null;                
+                if (uiSlotIdx < _seller.slots.Count) _seller.slots[uiSlotIdx].slotItem = null;                
                 print("c");
                 UiShortCutManager.ins.UpdateAllShortcusts();
                 _seller.s.thingSs.Remove(_uiSlotItem.slotItemS);
                 _buyer.s.thingSs.Add(_uiSlotItem.slotItemS);
+                _buyer.s.gold -= price;
                 _seller.s.gold += price;
                 slotItemS.uiSlotIdx = 2000;
                 slotItemS.owner = _buyer;
@@ -490,7 +495,7 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
                 Show(type, otherPawn);
 
                 // 현재 SlotItem 이 Thing 확인
-                if (_seller.btnThings[0].s == slotItemS)
+                if (_seller.btnThings[0] != null && _seller.btnThings[0].s == slotItemS)
                 {
                     _seller.RemoveSelectedSlotItem(_seller.btnThings[0], () =>
                     {

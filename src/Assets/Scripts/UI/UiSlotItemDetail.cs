@@ -275,7 +275,7 @@ public class UiSlotItemDetail : MonoBehaviour
     public void OnClick_repair()
     {
         print( slotItemS.p.name );
-        float repairGold = 100;
+        float repairGold = slotItemS.p.GetRepairPrice( slotItemS.lv );
         float repairRatio = Mathf.Min( 1, User.ins.pawn.s.gold / repairGold );
         User.ins.pawn.s.gold -= repairGold;
         StatStatic.Get( slotItemS.stats, StatType.Condition ).c = StatStatic.Get( slotItemS.stats, StatType.Condition ).m;
