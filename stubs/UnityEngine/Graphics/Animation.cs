@@ -97,19 +97,20 @@ namespace UnityEngine
 			if (!P.behaviours.TryGetValue(h, out var list)) P.behaviours[h] = list = new List<StateMachineBehaviour>();
 			list.Add(behaviour);
 		}
-		List<StateMachineBehaviour> Behaviours(LayerState l) => l.playing && P.behaviours.TryGetValue(l.hash, out var list) ? list : new List<StateMachineBehaviour>();
+		static readonly StateMachineBehaviour[] noBehaviours = new StateMachineBehaviour[0];
+		IList<StateMachineBehaviour> Behaviours(LayerState l) => l.playing && P.behaviours.TryGetValue(l.hash, out var list) ? list : noBehaviours;
 
 		void Enter(int hash, int layer, float nTime, bool restart)
 		{
 			var l = L(layer);
-			bool same = l.playing && l.hash == hash;
 			if (layer < 0) layer = 0;
-			if (restart || !same) { var info = GetCurrentAnimatorStateInfo(layer); foreach (var b in Behaviours(l)) b.OnStateExit(this, info, layer); }
+			bool enter = restart || !(l.playing && l.hash == hash);
+			if (enter) { var info = GetCurrentAnimatorStateInfo(layer); foreach (var b in Behaviours(l)) b.OnStateExit(this, info, layer); }
 			l.hash = hash; l.playing = true;
 			l.length = P.lengths.TryGetValue(hash, out var len) && len > 0f ? len : 1f;
 			if (!float.IsNegativeInfinity(nTime)) l.time = nTime;
-			else if (restart || !same) l.time = 0f;
-			if (restart || !same) foreach (var b in Behaviours(l)) b.OnStateEnter(this, GetCurrentAnimatorStateInfo(layer), layer);
+			else if (enter) l.time = 0f;
+			if (enter) foreach (var b in Behaviours(l)) b.OnStateEnter(this, GetCurrentAnimatorStateInfo(layer), layer);
 		}
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Enter(stateNameHash, layer, normalizedTime, false);
