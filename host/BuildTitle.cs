@@ -129,6 +129,7 @@ namespace Host
 			pawn.fullName = new JLang.Data(name, name);
 			pawn.description = new JLang.Data(description, description);
 			pawn.statRs = statRs.ToList();
+			pawn.s = HumanS(name);
 			pawn.s.statSs = statRs.Select(x => new StatS { t = x.t, c = x.i }).ToList();
 			var lod = Go("mesh", go.transform).AddComponent<LODGroup>();
 			lod.SetLODs(new[] { 0, 1 }.Select(i => new LOD(0.5f - i * 0.4f, new Renderer[] { Go("lod" + i, lod.transform).AddComponent<MeshRenderer>() })).ToArray());

@@ -95,7 +95,7 @@ namespace Host
 			d.r.btn_repair = Button("btn_repair", dt, d.OnClick_repair); d.r.txt_repairPrice = Text("txt_repairPrice", d.r.btn_repair.transform);
 			d.r.btn_upgrade = Button("btn_upgrade", dt, d.OnClick_upgrade); d.r.txt_upgradePrice = Text("txt_upgradePrice", d.r.btn_upgrade.transform);
 			d.r.btn_checkIn = Button("btn_checkIn", dt, d.OnClick_checkIn); d.r.txt_checkInPrice = Text("txt_checkInPrice", d.r.btn_checkIn.transform);
-			d.r.btn_checkOut = Button("btn_checkOut", dt);
+			d.r.btn_checkOut = Button("btn_checkOut", dt, d.OnClick_checkOut);
 
 			var mgr = Ui("UiPlayerInfoManager", parent, false).AddComponent<UiPlayerInfoManager>();
 			mgr.tab = Ui("tab", mgr.transform, false);

@@ -18,12 +18,12 @@ namespace Host
 			Show();
 			for (string line; (line = Console.ReadLine()) != null;)
 			{
-				if ((line = line.Trim()) == "") continue;
+				line = line.Trim();
 				Console.WriteLine("> " + line);
 				var field = line.StartsWith("type ") ? UnityEngine.Object.FindObjectOfType<UnityEngine.UI.InputField>() : null;
 				if (field) field.text = line.Substring(5);
 				else if (line.StartsWith("key ") && Enum.TryParse(line.Substring(4), out KeyCode key)) { Input.SetKey(key, true); Engine.Step(); Input.SetKey(key, false); }
-				else if (!Build.Press(line)) Console.WriteLine("no active button named " + line);
+				else if (line != "" && !Build.Press(line)) Console.WriteLine("no active button named " + line);
 				Engine.Run(3f);
 				Show();
 			}

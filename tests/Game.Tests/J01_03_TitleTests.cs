@@ -91,15 +91,18 @@ public class TitleTests
 
 		Build.Press("btn_create");
 		var input = Jui.ins.ui.root_popupInputField.GetComponentInChildren<InputField>();
-		input.text = "Al";
+		input.text = "Jo";
 		Build.Press("btn_ok");
 		Assert.Equal("Please type over 3 characters.", Jui.ins.ui.cg_toast.GetComponentInChildren<Text>().text);
-		input.text = "Alan";
+		Assert.Equal(2, users.Count);
+		input.text = "Valkyrie";
 		Build.Press("btn_ok");
 		Assert.True(On("pn_pawnSelect"));
-		Assert.Equal(2, users.Count);
-
 		Engine.Step();
+		Assert.Equal(new[] { "<Lv.3> Bob", "<Lv.1> Cid", "<Lv.1> Valkyrie" }, Rows());
+		Assert.Equal(StatType.Speed, users[2].statSs[1].t);
+		Assert.Contains("\"name\":\"Valkyrie\"", PlayerPrefs.GetString("userS"));
+
 		var cid = users[1];
 		Build.Click(PawnSelector.ins.liRoot.GetComponentsInChildren<UiCharacterLi>()[1].btn_select.gameObject);
 		Assert.Same(cid, users[0]);
@@ -114,6 +117,7 @@ public class TitleTests
 		var stage = Build.StageAsset(Build.StagePath, "stage", Stage.Mode.Single, Stage.AdInfo.AdOnStart.GoogleInterstisial, Stage.AdInfo.BannerMode.Always);
 		Engine.AddScene("stage", () => Build.App(null));
 		var r = Build.Persistent(Build.StartingPawn()).GetComponent<SceneControl>().r;
+		StoryManager.ins.stories[0].requirement.lv = 2;
 		PhotonNetwork.ConnectUsingSettings("0.9");
 		Engine.Step();
 		PhotonNetwork.CreateRoom("room", new RoomOptions(), TypedLobby.Default);
@@ -160,14 +164,21 @@ public class TitleTests
 		Engine.Run(0.2f);
 		Build.Press("btn_start");
 		Build.Press("btn_select");
-		Engine.Run(4f);
+		Engine.Run(2.5f);
+		var r = SceneControl.ins.r;
+		Assert.Equal("The war reached the valley.", r.txt_stroy.text);
+		Engine.Run(10f);
 		Assert.Equal(Build.StageSceneName, SceneManager.GetActiveScene().name);
+		Assert.Contains("\"isStoryShown\":true", PlayerPrefs.GetString("userS"));
 		Assert.True(PhotonNetwork.inRoom);
 		Assert.IsType<PawnHuman>(GameManager.ins.localCtrl);
 		Assert.Equal("Hero", ((Pawn)GameManager.ins.localCtrl).s.name);
 		Input.SetKey(KeyCode.Escape, true);
 		Engine.Step();
 		Assert.Equal("0K/0D", Object.FindObjectOfType<UiPlayerLi>().txt_playerDescirption.text);
+		SceneControl.ins.SetBg(Build.StagePath);
+		Engine.Run(1.5f);
+		Assert.False(r.cg_stroy.gameObject.activeSelf);
 		Assert.Empty(Engine.exceptions);
 	}
 

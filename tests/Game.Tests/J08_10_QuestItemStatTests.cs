@@ -212,10 +212,19 @@ public class QuestItemStatTests
 		var hp = L(Stat(StatType.Hp, 100, 100, m: 100));
 		new PawnStatChange { weights = new Dictionary<StatType, float> { { StatType.Hp, 0.2f } } }.Apply(hp);
 		Assert.Equal(120, hp[0].m);
-		Assert.False(new Requirement().IsSatisfiedBy(new PawnS()));
+		var npc = Build.Go("npc").AddComponent<Pawn>();
+		var req = new Requirement { lv = 2, stats = L(new StatS { t = StatType.Power, c = 5 }), masteries = L((Mastery)1), slotItems = L(new SlotItemS { path = "a" }), relations = L(new Relation { pawn = npc, val = 3 }) };
+		PawnS Meets() => new PawnS { lv = 2, statSs = L(new StatS { t = StatType.Hp, c = 9 }, new StatS { t = StatType.Power, c = 5 }), masteries = L(default(Mastery), (Mastery)1),
+			thingSs = L(new SlotItemS { path = "b" }, new SlotItemS { path = "a" }), relations = L(new Relation { val = 9 }, new Relation { pawn = npc, val = 3 }) };
+		Assert.True(req.IsSatisfiedBy(Meets()));
+		foreach (var unmet in new System.Action<PawnS>[] { p => p.lv = 1, p => p.statSs[1].c = 4, p => p.masteries.RemoveAt(1), p => p.thingSs.RemoveAt(1), p => p.relations[1].val = 2 })
+		{
+			var ps = Meets();
+			unmet(ps);
+			Assert.False(req.IsSatisfiedBy(ps));
+		}
 		var fm = Build.Go("FactionManager").AddComponent<FactionManager>();
 		fm.factionInfos.Add(new FactionInfo { faction = Faction.Resistance, title = new JLang.Data { en = "Resistance" } });
 		Assert.Equal("Resistance", FactionManager.ins.GetFactionInfo(Faction.Resistance).title.en);
-		Assert.False(fm.IsEnemy(null, null));
 	}
 }

@@ -47,6 +47,13 @@ public class InventoryUiTests
 		Assert.True(up.r.root_stat.activeSelf && up.r.root_journal.activeSelf && !up.r.root_unequiped.activeSelf);
 		Assert.Equal("0 kills\n0 death", d.txt_stat.text);
 		Assert.Equal(4, UiStat.ins.uiStatLiRoot.childCount);
+		pawn.s.skillPoint = 2;
+		var rows = UiStat.ins.uiStatLiRoot;
+		string StatUp(int row) { Build.Click(rows.GetChild(row).Find("btn_statUp").gameObject); Engine.Step(); return ((Text)Build.Get(UiStat.ins, "txt_availableStat")).text + "|" + T(rows.GetChild(row), "txt_lv"); }
+		Assert.Equal("1 point|2", StatUp(0));
+		Assert.Equal("|2", StatUp(1));
+		Assert.Equal("|2", StatUp(0));
+		Assert.Equal(0, pawn.s.skillPoint);
 		up.r.closeBtn.GetComponent<Button>().onClick.Invoke();
 		Assert.False(up.r.root.activeSelf);
 		Assert.True(UiControl.ins.isEnable);
@@ -151,6 +158,14 @@ public class InventoryUiTests
 		Assert.Equal("00000001", Btns());
 		Build.Click(up.uiSlots[1000].items[0].gameObject);
 		Assert.Equal("00000010", Btns());
+		d.btn_checkIn.onClick.Invoke();
+		Engine.Step();
+		Assert.Equal("50:Hand0,Rifle1,Bread1000 / 600:Rifle2000,Bread2000", Lists(pawn, npc));
+		Build.Click(up.uiSlots[2000].items[1].gameObject);
+		d.btn_checkOut.onClick.Invoke();
+		Engine.Step();
+		Assert.Equal("50:Hand0,Rifle1,Bread1000,Bread1000 / 600:Rifle2000", Lists(pawn, npc));
+		Assert.Same(pawn, pawn.s.thingSs[3].owner);
 		pawn.UseSlotItem(pawn.slots[1].slotItem);
 		Engine.Run(1f);
 		UiPlayer.ins.Show(UiPlayer.Type.Transaction, npc);
@@ -180,19 +195,21 @@ public class InventoryUiTests
 	public void J14_ItemButtonsUpgradeRepairUseDumpCraft()
 	{
 		Engine.Reset();
-		var pawn = Kit.InventoryHuman(Kit.Priced(Build.ItemS(Kit.TentPath, 1000)));
+		var pawn = Kit.InventoryHuman(Kit.Priced(Build.ItemS(Kit.TentPath, 1000)), Build.ItemS(Kit.BreadPath, 2, -1, (ActorData.Type.Quantity, 1)));
 		var up = UiPlayer.ins;
 		var d = UiSlotItemDetail.ins.r;
-		StatStatic.Get(pawn.s.thingSs[1].stats, StatType.Condition).c = 50;
+		var rifle = pawn.s.thingSs[1];
+		StatStatic.Get(rifle.stats, StatType.Condition).c = 50;
+		StatStatic.Get(rifle.stats, StatType.Power).r.f = 20;
 		up.Show(UiPlayer.Type.RepairAndUpgrade);
 		Build.Click(Kit.Usi(Kit.RiflePath).gameObject);
 		Assert.Equal("00001100 10G", Btns() + " " + d.txt_repairPrice.text);
 		d.btn_upgrade.onClick.Invoke();
 		Assert.StartsWith("Do you want to upgrade it?\n30", Popup());
 		Answer(true);
-		Assert.Contains("upgrade!", Engine.logs);
+		Assert.Equal("120G Lv.2 37.5", up.r.txt_playerGold.text + " " + d.txt_lv.text + " " + StatStatic.Get(rifle.stats, StatType.Power).c);
 		d.btn_repair.onClick.Invoke();
-		Assert.Equal(140, pawn.s.gold);
+		Assert.Equal("110 50", pawn.s.gold + " " + StatStatic.Get(rifle.stats, StatType.Power).c);
 		Assert.Contains("Condition : 100% (100/100)", d.txt_stat.text);
 		pawn.s.gold = 10;
 		d.btn_upgrade.onClick.Invoke();
@@ -217,10 +234,26 @@ public class InventoryUiTests
 		tent.transform.rotation = Quaternion.Euler(0, 45, 0);
 		Engine.Step();
 		Assert.Equal(Quaternion.Euler(0, 45, 0), tent.transform.rotation);
-		Build.Click(Kit.Usi(Kit.BreadPath).gameObject);
+
+		UiSlotItem Bread() { return up.uiSlots[1000].items.First(u => u.slotItemS.path == Kit.BreadPath); }
+		var bread = Bread().slotItemS;
+		Build.Click(Bread().gameObject);
 		Build.Click(d.btn_use.gameObject);
+		Engine.Step();
+		Assert.Equal("X2", T(Bread(), "txt_quantity"));
+		var eaten = pawn.slots[2].slotItem.s;
+		up.SetInvenType(UiPlayer.Type.Invetory);
+		Build.Click(up.uiSlots[2].items[0].gameObject);
+		Build.Click(d.btn_use.gameObject);
+		Assert.Equal(1, eaten.datas.Get(ActorData.Type.Quantity).val);
+		Engine.Run(1.2f);
+		Build.Click(d.btn_use.gameObject);
+		Assert.DoesNotContain(eaten, pawn.s.thingSs);
+		Assert.True(pawn.slots[2].slotItem == null);
+		Build.Click(Bread().gameObject);
 		Build.Click(d.btn_dump.gameObject);
-		Assert.Equal(new[] { "eat...", "dump" }, Engine.logs.Skip(Engine.logs.Count - 2));
+		Assert.DoesNotContain(bread, pawn.s.thingSs);
+		Assert.DoesNotContain(Kit.BreadPath, PlayerPrefs.GetString("userS"));
 		NoErrors();
 	}
 

@@ -620,6 +620,7 @@ public class WorldTests
 		Assert.True(pawn.localInput.enabled);
 		Assert.False(pawn.rg.isKinematic || pawn.GetComponent<CapsuleCollider>().isTrigger);
 
+		pawn.s.isStoryShown = true;
 		var portalUi = Build.UiPortal(null);
 		var portal = Kit.WorldItr<Portal>("portal", new Vector3(-5, 0, 0));
 		portal.stages = new List<Stage> { Build.StageAsset("Forest", "4_forest", Stage.Mode.Single), Build.StageAsset("Cave", "5_cave", Stage.Mode.Single) };

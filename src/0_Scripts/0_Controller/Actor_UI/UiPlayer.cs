@@ -366,13 +366,50 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
 
         else if (slotItem is Eatable)
         {
-            print("eat...");
+            var slotItemS = selectedUSI.slotItemS;
+            if (slotItemS.ins) User.ins.pawn.UseSlotItem(slotItemS.ins);
+            else if (--slotItemS.datas.Get(ActorData.Type.Quantity).val <= 0) User.ins.pawn.s.thingSs.Remove(slotItemS);
+            Show(type, otherPawn);
         }      
     }
 
     public void Dump()
     {
-        print("dump");
+        MoveSelected(User.ins.pawn, null, 0);
+    }
+
+    // 선택한 아이템을 _from 에서 _to 로 옮김, _to 가 없으면 버림
+    public void MoveSelected(Pawn _from, Pawn _to, int _uiSlotIdx)
+    {
+        var slotItemS = selectedUSI.slotItemS;
+        ClearEquiped(_from, slotItemS, slotItemS.uiSlotIdx);
+        _from.s.thingSs.Remove(slotItemS);
+        if (_to)
+        {
+            _to.s.thingSs.Add(slotItemS);
+            slotItemS.owner = _to;
+            slotItemS.uiSlotIdx = _uiSlotIdx;
+        }
+        Show(type, otherPawn);
+        User.ins.SaveAllAndSync();
+    }
+
+    // 장착된 아이템이면 슬롯, 단축키, 손에서 해제
+    void ClearEquiped(Pawn _pawn, SlotItemS _slotItemS, int _uiSlotIdx)
+    {
+        if (_uiSlotIdx >= _pawn.slots.Count) return;
+        _pawn.slots[_uiSlotIdx].slotItem = null;
+        UiShortCutManager.ins.UpdateAllShortcusts();
+
+        // 현재 SlotItem 이 Thing 확인
+        if (_pawn.btnThings[0] != null && _pawn.btnThings[0].s == _slotItemS)
+        {
+            _pawn.RemoveSelectedSlotItem(_pawn.btnThings[0], () =>
+            {
+                Destroy(_pawn.btnThings[0].gameObject);
+                _pawn.btnThings[0] = null;
+            });
+        }
     }
 
     void SelectInitUiSlotItem()
@@ -480,9 +517,8 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
             int uiSlotIdx = slotItemS.uiSlotIdx;
             Jui.ins.ShowPopupYesNo(JLang.Get(PopupText_eng, PopupText_kr), () =>
             {
-                if (uiSlotIdx < _seller.slots.Count) _seller.slots[uiSlotIdx].slotItem = null;                
+                ClearEquiped(_seller, slotItemS, uiSlotIdx);
                 print("c");
-                UiShortCutManager.ins.UpdateAllShortcusts();
                 _seller.s.thingSs.Remove(_uiSlotItem.slotItemS);
                 _buyer.s.thingSs.Add(_uiSlotItem.slotItemS);
                 _buyer.s.gold -= price;
@@ -493,16 +529,6 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
                 r.txt_othersGold.text = otherPawn.s.gold.ToString("N0") + "G";
 
                 Show(type, otherPawn);
-
-                // 현재 SlotItem 이 Thing 확인
-                if (_seller.btnThings[0] != null && _seller.btnThings[0].s == slotItemS)
-                {
-                    _seller.RemoveSelectedSlotItem(_seller.btnThings[0], () =>
-                    {
-                        Destroy(_seller.btnThings[0].gameObject);
-                        _seller.btnThings[0] = null;
-                    });
-                }
                 User.ins.SaveAllAndSync();
             }, null);
         }
@@ -517,7 +543,11 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
             var msg = JLang.Get("Do you want to upgrade it?","이 아이템을 업그레이드하겠습니까?") + "\n" + data + "G";
             Jui.ins.ShowPopupYesNo(msg, () => 
             {
-                print("upgrade!");
+                User.ins.pawn.s.gold -= data;
+                selectedSlotItmeS.lv++;
+                selectedSlotItmeS.ApplyLvAndCondition();
+                r.txt_playerGold.text = User.ins.pawn.s.gold.ToString("N0") + "G";
+                UiSlotItemDetail.ins.UpdateUi(type, selectedUSI);
             }, () =>
             {
                 print("cancel...");

@@ -25,7 +25,11 @@ public class Requirement
 
     public bool IsSatisfiedBy(PawnS _pawnS)
     {
-        return false;
+        return _pawnS.lv >= lv
+            && (stats == null || stats.TrueForAll(x => _pawnS.statSs.Exists(y => y.t == x.t && y.c >= x.c)))
+            && (masteries == null || masteries.TrueForAll(x => _pawnS.masteries.Contains(x)))
+            && (slotItems == null || slotItems.TrueForAll(x => _pawnS.thingSs.Exists(y => y.path == x.path)))
+            && (relations == null || relations.TrueForAll(x => _pawnS.relations.Exists(y => y.pawn == x.pawn && y.val >= x.val)));
     }
 
     public bool CheckCondition(float relation, List<StatS> stats, List<SlotItemS> pickupSs, List<SlotItemS> skillSs)

@@ -210,6 +210,10 @@ public class PawnSelector : MonoBehaviour
     {        
         Jui.ins.ShowInputField("aaa", InputField.ContentType.Name, 3, 10, (str) =>
         {
+            var pawnS = ins_pawns[idx_ctrlToBeCreated].s.Duplicate();
+            pawnS.name = str;
+            User.ins.s.pawns.Add(pawnS);
+            User.ins.SaveAllAndSync();
             pn_pawnCreate.SetActive(false);
             root_3d.gameObject.SetActive(false);
             ShowPawnSelect(Mode.Select, User.ins.s.pawns);

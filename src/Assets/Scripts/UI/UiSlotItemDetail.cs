@@ -267,6 +267,11 @@ public class UiSlotItemDetail : MonoBehaviour
     }
     public void OnClick_checkIn()
     {
+        UiPlayer.ins.MoveSelected( User.ins.pawn, UiPlayer.ins.otherPawn, 2000 );
+    }
+    public void OnClick_checkOut()
+    {
+        UiPlayer.ins.MoveSelected( UiPlayer.ins.otherPawn, User.ins.pawn, 1000 );
     }
     public void OnClick_upgrade()
     {

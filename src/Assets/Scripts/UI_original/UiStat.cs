@@ -39,6 +39,7 @@ public class UiStat : MonoBehaviour
             Text txt_statLv = tr.FindChild( "txt_lv" ).GetComponent<Text>();
 
             StatType type = stats[i].t;
+            tr.Find( "btn_statUp" ).GetComponent<Button>().onClick.AddListener( () => SetStatVal( _pawn, type.ToString(), 1 ) );
             switch( type )
             {
                 case StatType.None:
@@ -70,6 +71,9 @@ public class UiStat : MonoBehaviour
 
     private void SetStatVal( Pawn pawn, string statName, int deltaVal )
     {
-        
+        if( pawn.s.skillPoint <= 0 ) return;
+        pawn.s.skillPoint -= deltaVal;
+        pawn.s.statSs.Find( x => x.t.ToString() == statName ).l += deltaVal;
+        SetUiStatListItems( pawn, pawn.s.statSs );
     }
 }
