@@ -179,6 +179,12 @@ public class TitleTests
 		SceneControl.ins.SetBg(Build.StagePath);
 		Engine.Run(1.5f);
 		Assert.False(r.cg_stroy.gameObject.activeSelf);
+		Engine.Run(3f);
+		var stories = StoryManager.ins.stories;
+		stories.Add(new Story { requirement = stories[0].requirement, dials = new List<List<JLang.Data>> { new List<JLang.Data> { Kit.D("The front moved on.") } } });
+		SceneControl.ins.SetBg(Build.StagePath);
+		Engine.Run(2.5f);
+		Assert.Equal("The front moved on.", r.txt_stroy.text);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -203,7 +209,7 @@ public class TitleTests
 	}
 
 	[Fact]
-	public void J3_StoryShowsEachLineThenAdvances()
+	public void J3_StoryShowsEachLineThenIsMarkedShown()
 	{
 		Engine.Reset();
 		var r = Build.Persistent(Build.StartingPawn()).GetComponent<SceneControl>().r;
@@ -217,10 +223,9 @@ public class TitleTests
 		Assert.True(r.txt_stroy.canvasRenderer.GetAlpha() >= 1f);
 		Engine.Run(3f);
 		Assert.Equal("You took up arms.", r.txt_stroy.text);
-		Assert.Equal(0, pawn.storyIdx);
 		Engine.Run(3f);
 		Assert.False(r.cg_stroy.gameObject.activeSelf);
 		Assert.True(pawn.isStoryShown);
-		Assert.Equal(1, pawn.storyIdx);
+		Assert.Equal(0, pawn.storyIdx);
 	}
 }

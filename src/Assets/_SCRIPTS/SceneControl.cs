@@ -264,6 +264,5 @@ public class SceneControl : BaseBehavior<FullSerializerSerializer>
 		}
 		r.cg_stroy.gameObject.SetActive (false);
 		User.ins.s.pawns [0].isStoryShown = true;
-		User.ins.s.pawns [0].storyIdx++;
 	}
 }
