@@ -218,6 +218,9 @@ public class WorldTests
 		Assert.False(fx.gameObject.activeSelf);
 		Assert.Same(fx, pool.GetObjectFromPool(fxP.transform, Vector3.right, Quaternion.identity));
 		Assert.Equal(Vector3.right, fx.position);
+		fx.SetParent(Build.Go("holder").transform);
+		pool.CheckAndReturnObjToPool(fx);
+		Assert.Same(pool.transform.FindChild("p_fx"), fx.parent);
 		Assert.Throws<KeyNotFoundException>(() => pool.ReturnObjToPool(Build.Go("stranger").transform));
 	}
 

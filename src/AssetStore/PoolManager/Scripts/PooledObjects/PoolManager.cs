@@ -123,7 +123,7 @@ public class PoolManager : MonoBehaviour
             _tr.SetParent(t);
             pools.Add(_tr.name, new Queue<Transform>());
         }
-        if (_tr.parent == null || _tr.parent.name == _tr.name)
+        if (_tr.parent == null || _tr.parent.name != _tr.name)
         {
             _tr.parent = tr.FindChild(_tr.name);
         }
