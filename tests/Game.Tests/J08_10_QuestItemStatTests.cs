@@ -205,7 +205,7 @@ public class QuestItemStatTests
 			name = new JLang.Data { en = "Gunner" }, weight = new Dictionary<StatType, float> { { StatType.Power, 1.2f }, { StatType.Hp, 1.5f } } });
 		var item = L(Stat(StatType.Power, 0, 10), Stat(StatType.Hp, 100, 100), Stat(StatType.Condition, 50, 100));
 		var price = Stat(StatType.Price, 0, 100, 1.5f, 2);
-		item.ApplyLvAndCondition(price, L(default(Mastery)));
+		item.ApplyLvAndCondition(price, L(default(Mastery), (Mastery)1));
 		Assert.Equal(150, price.c);
 		Assert.Equal(new[] { 9f, 9f, 112f, 100f }, item.Take(2).SelectMany(s => new[] { s.m, s.c }));
 

@@ -184,8 +184,8 @@ public static class StatStatic {
 			for( int i = 0; i < _masteries.Count; i++ ) {
 				var mastery = _masteries[i];
 				var mastInfo = MasteryStatic.GetInfo( mastery );
-				Debug.Log( mastInfo.name.ToStr() );
 				if( mastInfo != null && mastInfo.weight != null ) {
+					Debug.Log( mastInfo.name.ToStr() );
 					foreach( KeyValuePair<StatType, float> pair in mastInfo.weight ) {
 						var stat = _stats.Get( pair.Key );
 						if( stat != null ) {
