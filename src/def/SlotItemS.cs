@@ -61,7 +61,7 @@ public class SlotItemS : ICloneable
             {
                 StatS s = stats[i];
                 s.l = lv;
-                s.m = s.r.i + (int)s.r.f * (s.l - 1);
+                s.m = s.r.i + s.r.f * (s.l - 1);
                 switch (s.t)
                 {
                     case StatType.Hp:

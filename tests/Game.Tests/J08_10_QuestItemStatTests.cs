@@ -203,11 +203,12 @@ public class QuestItemStatTests
 
 		Build.Go("MasteryManager").AddComponent<MasteryManager>().masteries = L(new MasteryInfo {
 			name = new JLang.Data { en = "Gunner" }, weight = new Dictionary<StatType, float> { { StatType.Power, 1.2f }, { StatType.Hp, 1.5f } } });
-		var item = L(Stat(StatType.Power, 0, 10), Stat(StatType.Hp, 100, 100), Stat(StatType.Condition, 50, 100));
+		var item = L(Stat(StatType.Power, 0, 10), Stat(StatType.Hp, 100, 100), Stat(StatType.Condition, 50, 100), Stat(StatType.Speed, 0, 5, 0.5f, 3));
 		var price = Stat(StatType.Price, 0, 100, 1.5f, 2);
 		item.ApplyLvAndCondition(price, L(default(Mastery), (Mastery)1));
 		Assert.Equal(150, price.c);
 		Assert.Equal(new[] { 9f, 9f, 112f, 100f }, item.Take(2).SelectMany(s => new[] { s.m, s.c }));
+		Assert.Equal(4f, item[3].m);
 
 		var hp = L(Stat(StatType.Hp, 100, 100, m: 100));
 		new PawnStatChange { weights = new Dictionary<StatType, float> { { StatType.Hp, 0.2f } } }.Apply(hp);

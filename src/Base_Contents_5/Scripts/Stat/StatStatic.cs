@@ -175,7 +175,7 @@ public static class StatStatic {
 
 		for( int i = 0; i < _stats.Count; i++ ) {
 			var stat = _stats[i];
-			stat.m = stat.r.i + (int)stat.r.f * ( stat.l -1 );
+			stat.m = stat.r.i + stat.r.f * ( stat.l -1 );
 			if( stat.t == StatType.Hp || stat.t == StatType.Mp || stat.t ==StatType.Stamina || stat.t ==StatType.Condition ) continue;
 			stat.c = stat.m;
 		}
