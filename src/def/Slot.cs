@@ -64,7 +64,7 @@ public class Slot : FullInspector.BaseBehavior<FullInspector.FullSerializerSeria
 
                 slotItem = CreateSlotItemInThisSlot(_slotItemS);
 				
-                ctrl.RemoveSelectedSlotItem(slotItem, () => {
+                ctrl.RemoveSelectedSlotItem(lastSi, () => {
 					if(btnIdx != -1)
 					{
 						slotItem.s.SetBtnIdx(btnIdx);
