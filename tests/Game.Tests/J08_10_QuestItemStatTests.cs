@@ -132,6 +132,7 @@ public class QuestItemStatTests
 		Assert.Same(gun, gunS.p);
 		Assert.Same(pawn, rifleS.owner);
 		Assert.Equal(new[] { true, true, false, true, false }, ps.thingSs.Select(s => s.canUse));
+		Assert.Equal(new[] { true, false, false }, new[] { SlotStatic.HasFlag(Slot.Type.Ammo, Slot.Type.Ammo), SlotStatic.HasFlag(Slot.Type.Ammo, Slot.Type.Consumable), SlotStatic.HasFlag(Slot.Type.Ammo, Slot.Type.ActiveSkill) });
 		var gunI = (WeaponBase)pawn.slots[1].slotItem;
 		Assert.Same(pawn.slots[1].transform, gunI.transform.parent);
 		Assert.False(gunI.gameObject.activeSelf);
