@@ -48,7 +48,7 @@ public class GameUtility : BaseBehavior<FullSerializerSerializer>
                 newFs.uiSlotIdx = fs.uiSlotIdx;
                 if (ActorStatic.Get( newFs.datas, ActorData.Type.BtnIdx ) != null)
                 {
-                    ActorStatic.Get( newFs.datas, ActorData.Type.BtnIdx ).val = ActorStatic.Get( fs.datas, ActorData.Type.BtnIdx ).val;
+                    ActorStatic.Get( newFs.datas, ActorData.Type.BtnIdx ).val = fs.GetBtnIdx();
                 }
 
                 _toSiSs[_toSiSs.IndexOf( fs )] = newFs;
