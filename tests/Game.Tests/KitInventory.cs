@@ -64,13 +64,13 @@ static partial class Kit
 
 	public static UiSlotItem Usi(string path) { return UiPlayer.ins.r.root.GetComponentsInChildren<UiSlotItem>(true).First(u => u.slotItemS.path == path); }
 
-	/// <summary>A drag onto target (none: dropped on nothing), as the input module sends it; an item icon is selected on pointer-down.</summary>
+	/// <summary>A drag onto target (none: dropped on nothing), as the input module sends it; pressing an icon (no Selectable) clears the selection.</summary>
 	public static void Drag(Component dragged, GameObject target)
 	{
 		var go = dragged.gameObject;
 		var data = new PointerEventData(EventSystem.current) { pointerDrag = go };
 		ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
-		data.selectedObject = dragged is UiSlotItem ? go : null;
+		data.selectedObject = null;
 		ExecuteEvents.Execute(go, data, ExecuteEvents.beginDragHandler);
 		ExecuteEvents.Execute(go, data, ExecuteEvents.dragHandler);
 		if (target) ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dropHandler);

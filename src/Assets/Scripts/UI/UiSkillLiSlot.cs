@@ -60,7 +60,7 @@ public class UiSkillLiSlot : MonoBehaviour, IDropHandler, IBeginDragHandler, IDr
 			uiSkillLi.selectedSlot.isIconDropedOnSlot = true;
 		}
 
-		if (eventData.selectedObject == null)
+		if (eventData.pointerDrag.GetComponent<UiSlotItem>() == null)
 		{
 			// 아이콘을 드래그
 			if (uiSkillLi.selectedSlot)
@@ -79,7 +79,7 @@ public class UiSkillLiSlot : MonoBehaviour, IDropHandler, IBeginDragHandler, IDr
 		}
 		else
 		{
-			UiSlotItem uiSlotItem = eventData.selectedObject.GetComponent<UiSlotItem>();
+			UiSlotItem uiSlotItem = eventData.pointerDrag.GetComponent<UiSlotItem>();
 
 			// 자격 판단
 			Skill skill = (Skill)uiSlotItem.slotItemS.p;

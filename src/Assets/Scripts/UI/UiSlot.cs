@@ -55,13 +55,13 @@ public class UiSlot : MonoBehaviour, IDropHandler
 
 	public void OnDrop(PointerEventData eventData)
 	{
-		// 포인터가 가리키는 오브젝트 없음
-		if (eventData.selectedObject == null)
+		// 드래그 중인 오브젝트 없음
+		if (eventData.pointerDrag == null)
 		{
 			return;
 		}
 
-		UiSlotItem uiSlotItem = eventData.selectedObject.GetComponent<UiSlotItem>();
+		UiSlotItem uiSlotItem = eventData.pointerDrag.GetComponent<UiSlotItem>();
 		if (uiSlotItem == null)
 		{
 			return;
