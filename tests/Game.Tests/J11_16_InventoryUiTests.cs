@@ -211,7 +211,17 @@ public class InventoryUiTests
 		d.btn_repair.onClick.Invoke();
 		Assert.Equal("110 50", pawn.s.gold + " " + StatStatic.Get(rifle.stats, StatType.Power).c);
 		Assert.Contains("Condition : 100% (100/100)", d.txt_stat.text);
+		var con = StatStatic.Get(rifle.stats, StatType.Condition);
+		con.c = 50;
+		pawn.s.gold = 5;
+		d.btn_repair.onClick.Invoke();
+		Assert.Equal("0 75", pawn.s.gold + " " + con.c);
+		Build.Click(Kit.Usi(Kit.TentPath).gameObject);
 		pawn.s.gold = 10;
+		d.btn_repair.onClick.Invoke();
+		Assert.Equal(10f, pawn.s.gold);
+		up.Show(UiPlayer.Type.RepairAndUpgrade);
+		Assert.Equal(Kit.TentPath, up.selectedUSI.slotItemS.path);
 		d.btn_upgrade.onClick.Invoke();
 		Assert.Equal("Not enough gold.", Toast());
 

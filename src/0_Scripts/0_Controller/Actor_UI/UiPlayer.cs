@@ -421,6 +421,8 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
             switch (type)
             {
                 case Type.Invetory:
+                case Type.RepairAndUpgrade:
+                case Type.Craft:
                     selectedUSI = uiSlotItems_player.Find(x => x.slotItemS == selectedSlotItmeS && x.slotItemS.p is Thing);
                     break;
                 case Type.Skill:
@@ -437,6 +439,8 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
             switch (type)
             {
                 case Type.Invetory:
+                case Type.RepairAndUpgrade:
+                case Type.Craft:
                     selectedUSI = uiSlotItems_player.Find(x => (x.slotItemS.p is Thing));
                     break;
                 case Type.Skill:

@@ -280,10 +280,15 @@ public class UiSlotItemDetail : MonoBehaviour
     public void OnClick_repair()
     {
         print( slotItemS.p.name );
+        StatS condition = StatStatic.Get( slotItemS.stats, StatType.Condition );
+        if( condition == null )
+        {
+            return;
+        }
         float repairGold = slotItemS.p.GetRepairPrice( slotItemS.lv );
-        float repairRatio = Mathf.Min( 1, User.ins.pawn.s.gold / repairGold );
-        User.ins.pawn.s.gold -= repairGold;
-        StatStatic.Get( slotItemS.stats, StatType.Condition ).c = StatStatic.Get( slotItemS.stats, StatType.Condition ).m;
+        float repairRatio = Mathf.Clamp01( User.ins.pawn.s.gold / repairGold );
+        User.ins.pawn.s.gold -= repairGold * repairRatio;
+        condition.c = Mathf.Lerp( condition.c, condition.m, repairRatio );
 
         slotItemS.ApplyLvAndCondition();
         print( "2" );
