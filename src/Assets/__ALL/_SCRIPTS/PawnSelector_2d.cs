@@ -230,8 +230,10 @@ public class PawnSelector_2d : MonoBehaviour
 	}
 	public void OnClick_buy()
 	{
-		float price = selectedPawn.statRs.Find (x => x.t == StatType.Price).i;
-		TryTransaction (price);
+		StatS price = selectedPawn.s.statSs.Get (StatType.Price);
+		if (price != null) {
+			TryTransaction (price.c);
+		}
 	}
 	public bool TryTransaction(float _price)
 	{
