@@ -348,6 +348,13 @@ public class InventoryUiTests
 		m.OnClick_shortCut(3);
 		Assert.True(pawn.anim.GetCurrentAnimatorStateInfo(0).IsName("dash"));
 		Assert.False(((Skill)pawn.slots[3].slotItem).isCoolTimeEnd);
+		var breadS = pawn.slots[2].slotItem.s;
+		UiPlayer.ins.Show(UiPlayer.Type.Invetory);
+		Build.Click(UiPlayer.ins.uiSlots[2].items[0].gameObject);
+		Build.Click(UiSlotItemDetail.ins.r.btn_dump.gameObject);
+		cool.c = 0;
+		m.OnClick_shortCut(2);
+		Assert.Equal(1, breadS.datas.Get(ActorData.Type.Quantity).val);
 
 		var seven = Build.Go("seven", null, false).AddComponent<Pawn>();
 		for (int i = 0; i < 7; i++) seven.slots.Add(Build.Go("slot" + i, seven.transform).AddComponent<Slot>());

@@ -34,6 +34,7 @@ public class UiShortCutBtn : MonoBehaviour
 			txt_name.gameObject.SetActive(false);
 			txt_ammo.gameObject.SetActive(false);
 			ToggleSelectMark(-1);
+			slotItem = null;
 			enabled = false;
 			return;
 		}
@@ -47,6 +48,10 @@ public class UiShortCutBtn : MonoBehaviour
 		if (slotItem is Thing)
 		{
 			slotItemThing = (Thing)slotItem;
+		}
+		else
+		{
+			slotItemThing = null;
 		}
 
 		quantity = ActorStatic.Get(slotItem.s.datas, ActorData.Type.Quantity);
@@ -76,6 +81,8 @@ public class UiShortCutBtn : MonoBehaviour
 		}
 		img_coolTime.gameObject.SetActive(coolTime != null);
 
+		ammoInMag = null;
+		ammoQuantity = null;
 		if (slotItem is WeaponBase)
 		{
 			WeaponBase wb = (WeaponBase)slotItem;
