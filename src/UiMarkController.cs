@@ -55,6 +55,7 @@ public class UiMarkController : MonoBehaviour
 
     public void SetMark(UiMark.Type _type = UiMark.Type.Ally)
     {
+        LockOnMark.uiMark_enemies.Remove(uiMark);
         if (uiMark)
             Destroy(uiMark.gameObject);
 

@@ -151,6 +151,8 @@ public class HudTests
 		var txt = (Text)Build.Get(foe.uiMark, "txt_targetName");
 		Assert.Equal(("foe", Color.red), (txt.text, txt.color));
 		Assert.Equal(Color.green, ((Text)Build.Get(ally.uiMark, "txt_targetName")).color);
+		mm.OnLocalCtrlSpawned(cam, 10);
+		Assert.Equal(new[] { foe.uiMark, other.uiMark }, LockOnMark.uiMark_enemies);
 
 		Engine.Run(0.22f);
 		var sp = cam.WorldToScreenPoint(foe.transform.position);
