@@ -307,6 +307,9 @@ public class InventoryUiTests
 		Engine.Step();
 		Kit.Drag(dash, up.r.root_uiSkillLis.GetComponentsInChildren<UiSkillLi>()[1].slots[0].gameObject);
 		Assert.Equal(Kit.DashPath + ",", string.Join(",", rifle2.socketeds));
+		var li = up.r.root_uiSkillLis.GetComponentsInChildren<UiSkillLi>()[1];
+		li.Init(null);
+		Assert.False(li.slots[0].transform.Find("img_icon").gameObject.activeSelf);
 		NoErrors();
 	}
 

@@ -16,6 +16,10 @@ public class UiSkillLi : MonoBehaviour
 	public void Init(SlotItem _si)
 	{
 		si = _si;
+		for (int ii = 0; ii < slots.Count; ii++)
+		{
+			slots[ii].Init(null, ii);
+		}
 
 		if (si != null)
 		{
