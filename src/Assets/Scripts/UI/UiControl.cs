@@ -81,6 +81,7 @@ public class UiControl : MonoBehaviour
         ctrl = _ctrl;
         gameObject.SetActive(true);
 
+        StopCoroutine("IEnum_checkInteractable");
         if (checkInteractable)
             StartCoroutine("IEnum_checkInteractable");
 
