@@ -132,6 +132,7 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
     public void Hide(bool isHideTab)
     {
         if (!isOn) return;        
+        isOn = false;
             
         if (UiControl.ins) UiControl.ins.isEnable = true;
 
@@ -534,7 +535,11 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
 
                 Show(type, otherPawn);
                 User.ins.SaveAllAndSync();
-            }, null);
+            }, () =>
+            {
+                _uiSlotItem.transform.SetParent(_uiSlotItem.uiSlot.uiSlotItemRoot);
+                slotItemS.uiSlotIdx = uiSlotIdx;
+            });
         }
         return true;
     }
