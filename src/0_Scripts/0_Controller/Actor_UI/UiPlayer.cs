@@ -423,7 +423,6 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
             {
                 case Type.Invetory:
                 case Type.RepairAndUpgrade:
-                case Type.Craft:
                     selectedUSI = uiSlotItems_player.Find(x => x.slotItemS == selectedSlotItmeS && x.slotItemS.p is Thing);
                     break;
                 case Type.Skill:
@@ -441,7 +440,6 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
             {
                 case Type.Invetory:
                 case Type.RepairAndUpgrade:
-                case Type.Craft:
                     selectedUSI = uiSlotItems_player.Find(x => (x.slotItemS.p is Thing));
                     break;
                 case Type.Skill:
