@@ -286,7 +286,7 @@ public class UiSlotItemDetail : MonoBehaviour
             return;
         }
         float repairGold = slotItemS.p.GetRepairPrice( slotItemS.lv );
-        float repairRatio = Mathf.Clamp01( User.ins.pawn.s.gold / repairGold );
+        float repairRatio = Mathf.Min( 1, User.ins.pawn.s.gold / repairGold );
         User.ins.pawn.s.gold -= repairGold * repairRatio;
         condition.c = Mathf.Lerp( condition.c, condition.m, repairRatio );
 
