@@ -211,7 +211,17 @@ public class InventoryUiTests
 		d.btn_repair.onClick.Invoke();
 		Assert.Equal("110 50", pawn.s.gold + " " + StatStatic.Get(rifle.stats, StatType.Power).c);
 		Assert.Contains("Condition : 100% (100/100)", d.txt_stat.text);
+		var con = StatStatic.Get(rifle.stats, StatType.Condition);
+		con.c = 50;
+		pawn.s.gold = 5;
+		d.btn_repair.onClick.Invoke();
+		Assert.Equal("0 75", pawn.s.gold + " " + con.c);
+		Build.Click(Kit.Usi(Kit.TentPath).gameObject);
 		pawn.s.gold = 10;
+		d.btn_repair.onClick.Invoke();
+		Assert.Equal(10f, pawn.s.gold);
+		up.Show(UiPlayer.Type.RepairAndUpgrade);
+		Assert.Equal(Kit.TentPath, up.selectedUSI.slotItemS.path);
 		d.btn_upgrade.onClick.Invoke();
 		Assert.Equal("Not enough gold.", Toast());
 
@@ -297,6 +307,9 @@ public class InventoryUiTests
 		Engine.Step();
 		Kit.Drag(dash, up.r.root_uiSkillLis.GetComponentsInChildren<UiSkillLi>()[1].slots[0].gameObject);
 		Assert.Equal(Kit.DashPath + ",", string.Join(",", rifle2.socketeds));
+		var li = up.r.root_uiSkillLis.GetComponentsInChildren<UiSkillLi>()[1];
+		li.Init(null);
+		Assert.False(li.slots[0].transform.Find("img_icon").gameObject.activeSelf);
 		NoErrors();
 	}
 
@@ -338,6 +351,13 @@ public class InventoryUiTests
 		m.OnClick_shortCut(3);
 		Assert.True(pawn.anim.GetCurrentAnimatorStateInfo(0).IsName("dash"));
 		Assert.False(((Skill)pawn.slots[3].slotItem).isCoolTimeEnd);
+		var breadS = pawn.slots[2].slotItem.s;
+		UiPlayer.ins.Show(UiPlayer.Type.Invetory);
+		Build.Click(UiPlayer.ins.uiSlots[2].items[0].gameObject);
+		Build.Click(UiSlotItemDetail.ins.r.btn_dump.gameObject);
+		cool.c = 0;
+		m.OnClick_shortCut(2);
+		Assert.Equal(1, breadS.datas.Get(ActorData.Type.Quantity).val);
 
 		var seven = Build.Go("seven", null, false).AddComponent<Pawn>();
 		for (int i = 0; i < 7; i++) seven.slots.Add(Build.Go("slot" + i, seven.transform).AddComponent<Slot>());

@@ -132,6 +132,7 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
     public void Hide(bool isHideTab)
     {
         if (!isOn) return;        
+        isOn = false;
             
         if (UiControl.ins) UiControl.ins.isEnable = true;
 
@@ -421,6 +422,7 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
             switch (type)
             {
                 case Type.Invetory:
+                case Type.RepairAndUpgrade:
                     selectedUSI = uiSlotItems_player.Find(x => x.slotItemS == selectedSlotItmeS && x.slotItemS.p is Thing);
                     break;
                 case Type.Skill:
@@ -437,6 +439,7 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
             switch (type)
             {
                 case Type.Invetory:
+                case Type.RepairAndUpgrade:
                     selectedUSI = uiSlotItems_player.Find(x => (x.slotItemS.p is Thing));
                     break;
                 case Type.Skill:
@@ -530,7 +533,11 @@ public class UiPlayer : BaseBehavior<FullSerializerSerializer>
 
                 Show(type, otherPawn);
                 User.ins.SaveAllAndSync();
-            }, null);
+            }, () =>
+            {
+                _uiSlotItem.transform.SetParent(_uiSlotItem.uiSlot.uiSlotItemRoot);
+                slotItemS.uiSlotIdx = uiSlotIdx;
+            });
         }
         return true;
     }
