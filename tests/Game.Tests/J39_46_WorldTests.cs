@@ -92,16 +92,16 @@ public class WorldTests
 		Engine.Run(5.1f);
 		var rg = pawn.rg2d;
 		pawn.OnHit(new DmgInfo { from = eve, dmg = 30, force = new Vector3(4, 4, 0) });
-		Assert.Equal(100f, pawn.hp.c);
+		Assert.Equal(70f, pawn.hp.c);
 		Assert.Equal(new Vector2(4, 4), rg.velocity);
 		StatStatic.Get(pawn.s.statSs, StatType.Defense).c = 50;
 		Engine.Run(1.5f);
 		pawn.OnHit(new DmgInfo { from = eve, dmg = 30, force = new Vector3(4, 4, 0) });
-		Assert.Equal(85f, pawn.hp.c);
+		Assert.Equal(55f, pawn.hp.c);
 		Assert.Equal(new Vector2(2, 2), rg.velocity);
 		Assert.True(UiControl.ins.r.cr_buff.gameObject.activeSelf);
 		pawn.OnHit(new DmgInfo { from = eve, dmg = 400 });
-		Assert.Equal(85f, pawn.hp.c);
+		Assert.Equal(55f, pawn.hp.c);
 
 		Engine.Run(1.3f);
 		pawn.OnHit(new DmgInfo { from = eve, dmg = 400 });
@@ -181,6 +181,15 @@ public class WorldTests
 		pawn.ToggleBtnSlotItem(0, false, null, 3);
 		Engine.Step();
 		Assert.Equal(0f, defense.c);
+		pawn.ToggleBtnSlotItem(0, true, null, 3);
+		Engine.Step();
+		rg.position += Vector2.up * 3;
+		Engine.Step();
+		Assert.False((bool)Build.Get(pawn, "isOnGround"));
+		pawn.ToggleBtnSlotItem(0, false, null, 3);
+		Engine.Step();
+		Assert.Equal(0f, defense.c);
+		Assert.Equal(1f, (float)Build.Get(pawn, "speedFactor"));
 
 		var speed = StatStatic.Get(pawn.s.statSs, StatType.Speed);
 		pawn.ToggleBtnSlotItem(0, true, null, 4);

@@ -274,7 +274,7 @@ public class PawnSimple2D : Pawn {
                 float initDefense;
                 public override IEnumerator IEnum_act(Skill _skill, PawnSimple2D _pawn, bool _isOn, Vector3 _launchPos) {
                     yield return new WaitForSeconds(delay);
-                    if(!_pawn.isOnGround) { yield break; }//지상에서만 가능
+                    if(_isOn && !_pawn.isOnGround) { yield break; }//지상에서만 가능
 
                     if(_isOn) {
                         initDefense = _pawn.defense.c;
@@ -803,7 +803,7 @@ public class PawnSimple2D : Pawn {
         _dmg *= defFactor;
         _force *= defFactor;
 
-        if(defFactor >= 1) {
+        if(defFactor <= 0) {
             if(_force.magnitude > 0) {
                 t_NoControl = 1f;
                 t_onGround = 0;
