@@ -122,6 +122,18 @@ public class HumanPawnTests
 		Assert.True(pawn.fpsCamRoot.gameObject.activeSelf);
 		Assert.Equal("0", UiPlayer.ins.r.txt_playerGold.text);
 		Assert.Equal(2, UiPlayer.ins.r.root_uiSlotLis.childCount);
+
+		// Nothing on button 0, then no item list at all: the human still spawns with empty hands.
+		foreach (var items in new[] { new System.Collections.Generic.List<SlotItemS> { Build.ItemS(Rifle, 1, 1) }, null })
+		{
+			User.ins.s.pawns[0] = Build.HumanS("Ann");
+			User.ins.s.pawns[0].thingSs = items;
+			var bare = Build.SpawnHuman();
+			Assert.Empty(Engine.exceptions);
+			Assert.Null(bare.btnThings[0]);
+			Assert.Equal(100, bare.hp.m);
+			Assert.True(bare.localInput.enabled);
+		}
 	}
 
 	[Fact]
@@ -320,6 +332,10 @@ public class HumanPawnTests
 		Assert.Equal("Things/Sword", remote.slots[0].slotItem.s.path);
 		Assert.Equal(2, remote.anim.GetInteger(AnimParam.type));
 		Assert.Equal("melee001_idle", remote.anim.GetCurrentStateName(1));
+		remote.Rpc_syncEquip(string.Empty);
+		Engine.Step();
+		Assert.True(remote.slots[0].slotItem == null);
+		Assert.Equal(0, remote.anim.GetInteger(AnimParam.type));
 		Assert.Empty(Engine.exceptions);
 	}
 

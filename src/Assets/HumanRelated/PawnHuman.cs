@@ -166,7 +166,7 @@ public class PawnHuman : Pawn {
                 SimpleQuestStatic.LinkPrefab(s.questSs);
             }
             Thing handThing = null;
-            for (int i = 0; i < s.thingSs.Count; i++) {
+            for (int i = 0; s.thingSs != null && i < s.thingSs.Count; i++) {
                 s.thingSs[i].owner = this;
                 s.thingSs[i].stats = StatStatic.UpdateStatSs(
                     s.thingSs[i].stats, s.thingSs[i].p.statRs
@@ -208,7 +208,7 @@ public class PawnHuman : Pawn {
             else {
                 GetComponent<PawnHumanAi>().enabled = true;
             }
-            UseSlotItem(handThing);
+            if (handThing != null) { UseSlotItem(handThing); }
         } else {
             rg.useGravity = false;
             rg.isKinematic = true;
@@ -965,18 +965,18 @@ public class PawnHuman : Pawn {
                 User.ins.pawn.s.gold += gold_;
                 User.ins.pawn.s.exp += exp_;
                 User.ins.pawn.s.kills++;
-                PhotonNetwork.player.CustomProperties["kills"] = (int)PhotonNetwork.player.CustomProperties["kills"] + 1;
+                PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable() { { "kills", (int)PhotonNetwork.player.CustomProperties["kills"] + 1 } });
             }
             if (pView.isMine) {
                 s.deaths++;
                 if (isLocal) {
-                    PhotonNetwork.player.CustomProperties["deaths"] = (int)PhotonNetwork.player.CustomProperties["deaths"] + 1;
+                    PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable() { { "deaths", (int)PhotonNetwork.player.CustomProperties["deaths"] + 1 } });
                     ChatManager.ins.AddMsg("! > ", _attacker.NickName + " killed you!.");
                 }
             }
         } else if(isLocal) {
             s.deaths++;
-            PhotonNetwork.player.CustomProperties["deaths"] = (int)PhotonNetwork.player.CustomProperties["deaths"] + 1;
+            PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable() { { "deaths", (int)PhotonNetwork.player.CustomProperties["deaths"] + 1 } });
             ChatManager.ins.AddMsg("! > ", " You died.");
         }
     }
@@ -999,10 +999,12 @@ public class PawnHuman : Pawn {
             if (lastHeldThing) {
                 Destroy(lastHeldThing.gameObject);
             }
-            lastHeldThing = Instantiate(Resources.Load<Thing>(_prefabName));
-            lastHeldThing.MoveTo(slots[0]);
-            lastHeldThing.InitInstance(this, lastHeldThing.s);
-            lastHeldThing.OnAppliedAtBtn(this);
+            lastHeldThing = _prefabName == string.Empty ? null : Instantiate(Resources.Load<Thing>(_prefabName));
+            if (lastHeldThing) {
+                lastHeldThing.MoveTo(slots[0]);
+                lastHeldThing.InitInstance(this, lastHeldThing.s);
+                lastHeldThing.OnAppliedAtBtn(this);
+            }
         }
         if (lastHeldThing == null) {
             body.ToggleSkins(true);
