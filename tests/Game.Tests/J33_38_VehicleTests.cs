@@ -141,12 +141,27 @@ public class VehicleTests
 		Engine.Step();
 		Assert.Equal(speed + 1, crg.velocity.magnitude, 2);
 		Assert.Equal(1, crg.angularVelocity.y, 2);
+		car.maxSpeed = 20;
+		Engine.Run(1f);
+		Assert.Equal(20, crg.velocity.magnitude, 2);
+		Input.SetAxis("Vertical", 0);
+		crg.drag = 1;
+		Engine.Run(0.5f);
+		Assert.InRange(crg.velocity.magnitude, 10, 15);
 
 		var rt = Kit.RideTurret(Vector3.zero, Thing.Type.Missile, null);
 		rt.gameObject.SetActive(true);
 		rt.ApplyInput(new Vector2(0.5f, 1), Vector2.zero, 0.1f);
 		Assert.True(Quaternion.Angle(Quaternion.Euler(-90, 5, 0), rt.yAxisRoot.localRotation) < 0.01f);
 		Assert.True(Quaternion.Angle(Quaternion.Euler(-10, 0, 0), rt.xAxisRoot.localRotation) < 0.01f);
+
+		var bare = Kit.Plane("bare", new Vector3(0, 50, 0), true);
+		bare.s.thingSs = null;
+		bare.gameObject.SetActive(true);
+		Engine.Step();
+		bare.OnHit(new DmgInfo { dmg = 40 });
+		Assert.Equal(60, bare.hp.c);
+		Assert.True(bare.localInput.enabled);
 		Assert.Empty(Engine.exceptions);
 	}
 

@@ -87,7 +87,7 @@ public class Ride : Controllable {
                 SlotItemS tmpSiS = si.s.Clone() as SlotItemS;
                 tmpSiS.lv = siS.lv;
                 tmpSiS.uiSlotIdx = siS.uiSlotIdx;
-                if(ActorStatic.Get(tmpSiS.datas, ActorData.Type.BtnIdx) != null) {
+                if(ActorStatic.Get(tmpSiS.datas, ActorData.Type.BtnIdx) != null && ActorStatic.Get(siS.datas, ActorData.Type.BtnIdx) != null) {
                     ActorStatic.Get(tmpSiS.datas, ActorData.Type.BtnIdx).val = ActorStatic.Get(siS.datas, ActorData.Type.BtnIdx).val;
                 }
                 s.thingSs[s.thingSs.IndexOf(siS)] = tmpSiS;

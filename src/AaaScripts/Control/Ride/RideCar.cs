@@ -46,7 +46,7 @@ public class RideCar : Ride {
     void FixedUpdate() {
         relVel = tr.InverseTransformVector(rg.velocity);
 
-        speed += moveInput.y;
+        speed = Mathf.Clamp(relVel.z + moveInput.y, -maxSpeed, maxSpeed);
 
         vel = rg.rotation * new Vector3(0, 0, speed);
         rg.velocity = new Vector3(vel.x, rg.velocity.y, vel.z);

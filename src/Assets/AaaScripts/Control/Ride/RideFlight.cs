@@ -40,15 +40,13 @@ public class RideFlight : Ride {
 
     void Start() {
         isLocal = IsLocal();
-        SlotItemStatic.LinkPrefab(s.thingSs, this);
+        if(s.thingSs != null) SlotItemStatic.LinkPrefab(s.thingSs, this);
 
         state = State.Fly;
         maxSpeed /= 3.6f; // Kph to m/s.
 
-        if(s.thingSs == null) return;
-
         /// * Put each thing into its ui slot. */
-        for(int i = 0; i < s.thingSs.Count; i++) {
+        for(int i = 0; s.thingSs != null && i < s.thingSs.Count; i++) {
             if(s.thingSs[i].uiSlotIdx >= 0 && s.thingSs[i].uiSlotIdx < slots.Count) {
                 Slot dstSlot = slots[s.thingSs[i].uiSlotIdx];
                 SlotItem si = dstSlot.SetSlotItemInThisSlot(
