@@ -387,6 +387,11 @@ public class VehicleTests
 		hai.target = null;
 		Engine.Run(0.5f);
 		Assert.Same(pawn, hai.target);
+		hai.state = PawnHumanAi.State.Patrol;
+		ai.anim.Play("loco");
+		var t0 = ai.anim.GetCurrentAnimatorStateInfo(0).normalizedTime;
+		Engine.Step();
+		Assert.Equal(t0 + 0.04f, ai.anim.GetCurrentAnimatorStateInfo(0).normalizedTime, 4);
 
 		var soldier = Kit.Vehicle("soldier", new Vector3(100, 0, 0), false).AddComponent<Pawn>();
 		var soldierAi = soldier.gameObject.AddComponent<PawnAiSoldier>();
@@ -402,6 +407,17 @@ public class VehicleTests
 			seen.Add(soldierAi.target);
 		}
 		Assert.Equal(new HashSet<Pawn> { null, foe }, seen);
+		var raider = Kit.Vehicle("raider", new Vector3(115, 0, 0), false).AddComponent<Pawn>();
+		var raiderAi = raider.gameObject.AddComponent<PawnAiSoldier>();
+		raider.s.faction = Faction.Hostile;
+		raider.gameObject.SetActive(true);
+		seen.Clear();
+		for (int i = 0; i < 12; i++)
+		{
+			Engine.Run(0.5f);
+			seen.Add(raiderAi.target);
+		}
+		Assert.Equal(new HashSet<Pawn> { null, soldier }, seen);
 		Assert.Equal(new Vector3(100, 0, 0), soldier.tr.position);
 		var corners = (List<Vector3>)Build.Get(soldierAi, "corners");
 		corners.Clear();
@@ -411,6 +427,13 @@ public class VehicleTests
 		Assert.Single(corners);
 		Assert.Contains("jumpDown", Engine.logs);
 		Assert.Equal(8, soldier.rg.velocity.y, 3);
+		Object.Destroy(foe.gameObject);
+		Object.Destroy(raider.gameObject);
+		Engine.Step();
+		corners[0] = new Vector3(100, 0, 5);
+		Build.Set(soldierAi, "relDir", Vector3.zero);
+		Engine.Step();
+		Assert.Equal(0.2f, ((Vector3)Build.Get(soldierAi, "relDir")).z, 3);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -466,6 +489,8 @@ public class VehicleTests
 		Assert.Equal(AiFlight.State.Idle, ai.state);
 		Assert.Null(ai.enemy);
 		Assert.Contains("enemydetecion lost", Engine.logs);
+		Engine.Run(10f);
+		Assert.Equal(AiFlight.State.Idle, ai.state);
 		Assert.Empty(Engine.exceptions);
 	}
 }

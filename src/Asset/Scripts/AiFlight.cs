@@ -85,10 +85,12 @@ public class AiFlight : BaseBehavior<FullSerializerSerializer> {
     public void OnTargetDetected(Actor _target) {
         enemy = _target;
         print (_target.name + " detected.");
+        StopCoroutine ("IEnum_updateEngage");
         StartCoroutine ("IEnum_updateEngage");
     }
 
     public void OnTargetDetectionLost(Actor _target) {
+        StopCoroutine ("IEnum_updateEngage");
         state = State.Idle;
         print (_target.name + "detecion lost");
         enemy = null;

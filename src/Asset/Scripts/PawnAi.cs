@@ -81,7 +81,7 @@ public class PawnAi : MonoBehaviour
         for (int i = 0 ; i < cols.Length ; i++) {
             var _pawn = cols [i].GetComponent<Pawn> ();
             if (_pawn != pawn) {
-                if (_pawn.s.faction == enemyFaction || _pawn.s.faction == Faction.Hostile) {
+                if (_pawn.s.faction != pawn.s.faction && (_pawn.s.faction == enemyFaction || _pawn.s.faction == Faction.Hostile)) {
                     float dist = Vector3.Distance (rg.position, _pawn.rg.position);
                     if (dist < minDist) {
                         target = _pawn;

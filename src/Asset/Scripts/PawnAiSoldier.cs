@@ -52,7 +52,7 @@ public class PawnAiSoldier : PawnAi
                 t_forAim = 0f;
 
                 var dir = new Vector3 (relPos.x, 0f, relPos.z);
-                relDir = Vector2.Lerp (relDir, tr.InverseTransformDirection (dir).normalized, Time.fixedDeltaTime * 10f);
+                relDir = Vector3.Lerp (relDir, tr.InverseTransformDirection (dir).normalized, Time.fixedDeltaTime * 10f);
                 aimPos = tr.position + Vector3.up + tr.forward * 100f;
                 pawn.Aim (aimPos);
             }

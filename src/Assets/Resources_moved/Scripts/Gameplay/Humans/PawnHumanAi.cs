@@ -129,7 +129,7 @@ public class PawnHumanAi : BaseBehavior<FullSerializerSerializer>
                     }
                     #endregion
                 }
-                break;
+                return;
         }
 
         if (target)
