@@ -27,7 +27,7 @@ public class Turret : Destroyable {
     IEnumerator IEnum_update(){
         float t = 0;
         while (true) {
-            if (detector.target) {
+            if (detector != null && detector.target) {
 
                 switch (weapon.type) {
                 case Thing.Type.Vulcan:

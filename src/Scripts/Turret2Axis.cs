@@ -73,6 +73,7 @@ public class Turret2Axis : Controllable {
 	}
 
 	public void OnTargetDetected(Actor _actor){
+		if (!enabled) return;
 		target = _actor.tr;
 		StartCoroutine ("IEnum_shot");
 
@@ -111,10 +112,12 @@ public class Turret2Axis : Controllable {
 	public void Activate(){
 		print ("on!");
 		enabled = true;
+		if (detector.target && !target) OnTargetDetected (detector.target);
 	}
 
 	public void Deactivate(){
 		print ("offfffff!");
 		enabled = false;
+		OnTargetDetectionLost (null);
 	}
 }

@@ -230,7 +230,7 @@ public class VehicleTests
 		Assert.Equal(2, shots.Length);
 		Assert.Equal(7, Dmg(shots[0]).dmg);
 		Assert.Same(plane, Dmg(shots[1]).from);
-		Assert.Equal("4", CrossHair.ins.txt_ammo.text);
+		Assert.Equal("2", CrossHair.ins.txt_ammo.text);
 		Assert.Equal(2, mag.val);
 		ui.Toggle_btn0_0(true);
 		Engine.Run(0.2f);
@@ -288,6 +288,16 @@ public class VehicleTests
 		Engine.Run(0.3f);
 		Assert.Equal("H", CrossHair.ins.txt_ammo.text);
 		Assert.Equal(4, heat.c);
+
+		var auto = Kit.RideTurret(new Vector3(10, 0, 0), Thing.Type.AutomaticRifle, ammo, (StatType.Power, 5), (StatType.AtkInterval, 0.5f), (StatType.AccuracyFactor, 0), (StatType.MagCapa, 99), (StatType.ReloadTime, 1));
+		auto.btnThings[0].s.datas.Add(new ActorData { type = ActorData.Type.AmmoInMag, val = 99 });
+		auto.gameObject.SetActive(true);
+		Engine.Run(0.1f);
+		auto.ToggleBtnSlotItem(0, true);
+		auto.ToggleBtnSlotItem(0, false);
+		auto.ToggleBtnSlotItem(0, true);
+		Engine.Run(1.2f);
+		Assert.Equal(91, auto.btnThings[0].s.datas.Get(ActorData.Type.AmmoInMag).val);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -312,6 +322,13 @@ public class VehicleTests
 		Assert.InRange(burst, 10, 14);
 		Engine.Run(2.8f);
 		Assert.Equal(burst, audio.oneShotCount);
+		Engine.Run(0.5f);
+		Assert.True(audio.oneShotCount > burst);
+		t.Deactivate();
+		burst = audio.oneShotCount;
+		Engine.Run(6f);
+		Assert.Equal(burst, audio.oneShotCount);
+		t.Activate();
 		Engine.Run(0.5f);
 		Assert.True(audio.oneShotCount > burst);
 

@@ -65,6 +65,7 @@ public class WeaponVehicle : WeaponBase {
             switch (type) {
                 case Thing.Type.AutomaticRifle:
                     isOnShot = true;
+                    StopCoroutine ("IEnum_automaticFire");
                     StartCoroutine ("IEnum_automaticFire");
                 break;
                 case Thing.Type.Missile:
@@ -101,7 +102,7 @@ public class WeaponVehicle : WeaponBase {
         if (isLocalCtrl) {
             if (ammoInMag != null) {
                 if (ammoInMag.val >= fireRoots.Length) {
-                    CrossHair.ins.txt_ammo.text = ammoInMag.val.ToString ();
+                    CrossHair.ins.txt_ammo.text = (ammoInMag.val - fireRoots.Length).ToString ();
                     CrossHair.ins.Shot (28f);
 
                     ammoInMag.val -= fireRoots.Length;

@@ -529,7 +529,7 @@ public class WeaponHuman : WeaponBase
 			#region step 2
 			
 			Debug.DrawRay(pos, dir * 3f, Color.red);
-			if (Physics.SphereCast (pos, _rayRadius, dir, out hit, _rayDist, 1 << 8)) {
+			if (Physics.SphereCast (pos, _rayRadius, dir, out hit, _rayDist, 1 << 8 | 1)) {
 				GameObject _shotGo = hit.transform.gameObject;
 				if (_shotGo.layer == 0) { // 벽에만 맞춘경우
 					if (p_hit) {
