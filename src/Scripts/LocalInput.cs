@@ -79,10 +79,10 @@ public class LocalInput : BaseBehavior<FullInspector.FullSerializerSerializer> {
 
 		if (UiControl.ins.isEnable) {
 			ctrl.ApplyInput (curInput.move, curInput.look, Time.deltaTime);
-			currentCam.UpdateCam (false, curInput.move, curInput.look, Time.deltaTime);
+			if (currentCam != null) currentCam.UpdateCam (false, curInput.move, curInput.look, Time.deltaTime);
 		} else {
 			ctrl.ApplyInput (Vector2.zero, Vector2.zero, Time.deltaTime);
-			currentCam.UpdateCam (false, Vector2.zero, Vector2.zero, Time.deltaTime);
+			if (currentCam != null) currentCam.UpdateCam (false, Vector2.zero, Vector2.zero, Time.deltaTime);
 		}
 	}
 }

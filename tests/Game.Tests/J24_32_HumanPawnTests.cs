@@ -93,6 +93,14 @@ public class HumanPawnTests
 		Input.SetTouches(new Touch { position = new Vector2(103, 104), phase = TouchPhase.Moved });
 		touch.UpdateInput(0.02f);
 		Assert.Equal(new Vector2(0.3f, 0.4f), touch.move);
+
+		var camless = Kit.Vehicle("camless", new Vector3(0, 0, 50), true).GetComponent<LocalInput>();
+		Build.Set(camless, "tpsCam", null);
+		Build.Set(Build.Get(camless, "ctrlUi"), "checkInteractable", false);
+		camless.gameObject.SetActive(true);
+		camless.Activate(camless.gameObject.AddComponent<Controllable>());
+		Engine.Step();
+		Assert.Empty(Engine.exceptions);
 	}
 
 	[Fact]
@@ -491,9 +499,13 @@ public class HumanPawnTests
 		Input.SetMouseButton(0, false);
 		Engine.Step();
 		Assert.True(pawn.localInput.curInput.isLookEnable);
+		Input.SetMouseButton(0, true);
+		Engine.Step();
+		Assert.False(pawn.localInput.curInput.isLookEnable);
 
 		pawn.ToggleBtnSlotItem(0, false);
 		Engine.Step();
+		Assert.True(pawn.localInput.curInput.isLookEnable);
 		Assert.True(rg.useGravity);
 		Assert.Equal(0.2f, rg.drag);
 		Assert.True(Vector3.Dot(rg.velocity, camTr.forward) > 15f);

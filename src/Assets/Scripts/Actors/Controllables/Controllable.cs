@@ -270,6 +270,7 @@ public class Controllable : Actor, IDestroyable {
 
     public virtual void ThrowHoldingItr (Vector3 _force) {
         StopCoroutine(holdingCoroutine);
+        localInput.curInput.isLookEnable = true;
         Rigidbody itrRg = holdingItr.GetComponent<Rigidbody>();
         itrRg.drag = 0.2f;
         itrRg.angularDrag = 1;

@@ -130,6 +130,8 @@ public class Interactable : BaseBehavior<FullSerializerSerializer>
 			}
 			yield return null;
 		}
+		rg.isKinematic = false;
+		GetComponent<Collider> ().isTrigger = false;
 	}
 
 	void ToggleCanbePlacedShader (bool canBePlaced)
