@@ -87,8 +87,8 @@ public class Ride : Controllable {
                 SlotItemS tmpSiS = si.s.Clone() as SlotItemS;
                 tmpSiS.lv = siS.lv;
                 tmpSiS.uiSlotIdx = siS.uiSlotIdx;
-                if(ActorStatic.Get(tmpSiS.datas, ActorData.Type.BtnIdx) != null && ActorStatic.Get(siS.datas, ActorData.Type.BtnIdx) != null) {
-                    ActorStatic.Get(tmpSiS.datas, ActorData.Type.BtnIdx).val = ActorStatic.Get(siS.datas, ActorData.Type.BtnIdx).val;
+                if(ActorStatic.Get(tmpSiS.datas, ActorData.Type.BtnIdx) != null) {
+                    ActorStatic.Get(tmpSiS.datas, ActorData.Type.BtnIdx).val = siS.GetBtnIdx();
                 }
                 s.thingSs[s.thingSs.IndexOf(siS)] = tmpSiS;
 
