@@ -93,6 +93,14 @@ public class HumanPawnTests
 		Input.SetTouches(new Touch { position = new Vector2(103, 104), phase = TouchPhase.Moved });
 		touch.UpdateInput(0.02f);
 		Assert.Equal(new Vector2(0.3f, 0.4f), touch.move);
+
+		var camless = Kit.Vehicle("camless", new Vector3(0, 0, 50), true).GetComponent<LocalInput>();
+		Build.Set(camless, "tpsCam", null);
+		Build.Set(Build.Get(camless, "ctrlUi"), "checkInteractable", false);
+		camless.gameObject.SetActive(true);
+		camless.Activate(camless.gameObject.AddComponent<Controllable>());
+		Engine.Step();
+		Assert.Empty(Engine.exceptions);
 	}
 
 	[Fact]
@@ -122,6 +130,18 @@ public class HumanPawnTests
 		Assert.True(pawn.fpsCamRoot.gameObject.activeSelf);
 		Assert.Equal("0", UiPlayer.ins.r.txt_playerGold.text);
 		Assert.Equal(2, UiPlayer.ins.r.root_uiSlotLis.childCount);
+
+		// Nothing on button 0, then no item list at all: the human still spawns with empty hands.
+		foreach (var items in new[] { new System.Collections.Generic.List<SlotItemS> { Build.ItemS(Rifle, 1, 1) }, null })
+		{
+			User.ins.s.pawns[0] = Build.HumanS("Ann");
+			User.ins.s.pawns[0].thingSs = items;
+			var bare = Build.SpawnHuman();
+			Assert.Empty(Engine.exceptions);
+			Assert.Null(bare.btnThings[0]);
+			Assert.Equal(100, bare.hp.m);
+			Assert.True(bare.localInput.enabled);
+		}
 	}
 
 	[Fact]
@@ -320,6 +340,10 @@ public class HumanPawnTests
 		Assert.Equal("Things/Sword", remote.slots[0].slotItem.s.path);
 		Assert.Equal(2, remote.anim.GetInteger(AnimParam.type));
 		Assert.Equal("melee001_idle", remote.anim.GetCurrentStateName(1));
+		remote.Rpc_syncEquip(string.Empty);
+		Engine.Step();
+		Assert.True(remote.slots[0].slotItem == null);
+		Assert.Equal(0, remote.anim.GetInteger(AnimParam.type));
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -475,9 +499,13 @@ public class HumanPawnTests
 		Input.SetMouseButton(0, false);
 		Engine.Step();
 		Assert.True(pawn.localInput.curInput.isLookEnable);
+		Input.SetMouseButton(0, true);
+		Engine.Step();
+		Assert.False(pawn.localInput.curInput.isLookEnable);
 
 		pawn.ToggleBtnSlotItem(0, false);
 		Engine.Step();
+		Assert.True(pawn.localInput.curInput.isLookEnable);
 		Assert.True(rg.useGravity);
 		Assert.Equal(0.2f, rg.drag);
 		Assert.True(Vector3.Dot(rg.velocity, camTr.forward) > 15f);

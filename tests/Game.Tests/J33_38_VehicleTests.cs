@@ -141,12 +141,27 @@ public class VehicleTests
 		Engine.Step();
 		Assert.Equal(speed + 1, crg.velocity.magnitude, 2);
 		Assert.Equal(1, crg.angularVelocity.y, 2);
+		car.maxSpeed = 20;
+		Engine.Run(1f);
+		Assert.Equal(20, crg.velocity.magnitude, 2);
+		Input.SetAxis("Vertical", 0);
+		crg.drag = 1;
+		Engine.Run(0.5f);
+		Assert.InRange(crg.velocity.magnitude, 10, 15);
 
 		var rt = Kit.RideTurret(Vector3.zero, Thing.Type.Missile, null);
 		rt.gameObject.SetActive(true);
 		rt.ApplyInput(new Vector2(0.5f, 1), Vector2.zero, 0.1f);
 		Assert.True(Quaternion.Angle(Quaternion.Euler(-90, 5, 0), rt.yAxisRoot.localRotation) < 0.01f);
 		Assert.True(Quaternion.Angle(Quaternion.Euler(-10, 0, 0), rt.xAxisRoot.localRotation) < 0.01f);
+
+		var bare = Kit.Plane("bare", new Vector3(0, 50, 0), true);
+		bare.s.thingSs = null;
+		bare.gameObject.SetActive(true);
+		Engine.Step();
+		bare.OnHit(new DmgInfo { dmg = 40 });
+		Assert.Equal(60, bare.hp.c);
+		Assert.True(bare.localInput.enabled);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -215,7 +230,7 @@ public class VehicleTests
 		Assert.Equal(2, shots.Length);
 		Assert.Equal(7, Dmg(shots[0]).dmg);
 		Assert.Same(plane, Dmg(shots[1]).from);
-		Assert.Equal("4", CrossHair.ins.txt_ammo.text);
+		Assert.Equal("2", CrossHair.ins.txt_ammo.text);
 		Assert.Equal(2, mag.val);
 		ui.Toggle_btn0_0(true);
 		Engine.Run(0.2f);
@@ -273,6 +288,16 @@ public class VehicleTests
 		Engine.Run(0.3f);
 		Assert.Equal("H", CrossHair.ins.txt_ammo.text);
 		Assert.Equal(4, heat.c);
+
+		var auto = Kit.RideTurret(new Vector3(10, 0, 0), Thing.Type.AutomaticRifle, ammo, (StatType.Power, 5), (StatType.AtkInterval, 0.5f), (StatType.AccuracyFactor, 0), (StatType.MagCapa, 99), (StatType.ReloadTime, 1));
+		auto.btnThings[0].s.datas.Add(new ActorData { type = ActorData.Type.AmmoInMag, val = 99 });
+		auto.gameObject.SetActive(true);
+		Engine.Run(0.1f);
+		auto.ToggleBtnSlotItem(0, true);
+		auto.ToggleBtnSlotItem(0, false);
+		auto.ToggleBtnSlotItem(0, true);
+		Engine.Run(1.2f);
+		Assert.Equal(91, auto.btnThings[0].s.datas.Get(ActorData.Type.AmmoInMag).val);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -297,6 +322,13 @@ public class VehicleTests
 		Assert.InRange(burst, 10, 14);
 		Engine.Run(2.8f);
 		Assert.Equal(burst, audio.oneShotCount);
+		Engine.Run(0.5f);
+		Assert.True(audio.oneShotCount > burst);
+		t.Deactivate();
+		burst = audio.oneShotCount;
+		Engine.Run(6f);
+		Assert.Equal(burst, audio.oneShotCount);
+		t.Activate();
 		Engine.Run(0.5f);
 		Assert.True(audio.oneShotCount > burst);
 
@@ -372,6 +404,11 @@ public class VehicleTests
 		hai.target = null;
 		Engine.Run(0.5f);
 		Assert.Same(pawn, hai.target);
+		hai.state = PawnHumanAi.State.Patrol;
+		ai.anim.Play("loco");
+		var t0 = ai.anim.GetCurrentAnimatorStateInfo(0).normalizedTime;
+		Engine.Step();
+		Assert.Equal(t0 + 0.04f, ai.anim.GetCurrentAnimatorStateInfo(0).normalizedTime, 4);
 
 		var soldier = Kit.Vehicle("soldier", new Vector3(100, 0, 0), false).AddComponent<Pawn>();
 		var soldierAi = soldier.gameObject.AddComponent<PawnAiSoldier>();
@@ -387,6 +424,17 @@ public class VehicleTests
 			seen.Add(soldierAi.target);
 		}
 		Assert.Equal(new HashSet<Pawn> { null, foe }, seen);
+		var raider = Kit.Vehicle("raider", new Vector3(115, 0, 0), false).AddComponent<Pawn>();
+		var raiderAi = raider.gameObject.AddComponent<PawnAiSoldier>();
+		raider.s.faction = Faction.Hostile;
+		raider.gameObject.SetActive(true);
+		seen.Clear();
+		for (int i = 0; i < 12; i++)
+		{
+			Engine.Run(0.5f);
+			seen.Add(raiderAi.target);
+		}
+		Assert.Equal(new HashSet<Pawn> { null, soldier }, seen);
 		Assert.Equal(new Vector3(100, 0, 0), soldier.tr.position);
 		var corners = (List<Vector3>)Build.Get(soldierAi, "corners");
 		corners.Clear();
@@ -396,6 +444,13 @@ public class VehicleTests
 		Assert.Single(corners);
 		Assert.Contains("jumpDown", Engine.logs);
 		Assert.Equal(8, soldier.rg.velocity.y, 3);
+		Object.Destroy(foe.gameObject);
+		Object.Destroy(raider.gameObject);
+		Engine.Step();
+		corners[0] = new Vector3(100, 0, 5);
+		Build.Set(soldierAi, "relDir", Vector3.zero);
+		Engine.Step();
+		Assert.Equal(0.2f, ((Vector3)Build.Get(soldierAi, "relDir")).z, 3);
 		Assert.Empty(Engine.exceptions);
 	}
 
@@ -451,6 +506,8 @@ public class VehicleTests
 		Assert.Equal(AiFlight.State.Idle, ai.state);
 		Assert.Null(ai.enemy);
 		Assert.Contains("enemydetecion lost", Engine.logs);
+		Engine.Run(10f);
+		Assert.Equal(AiFlight.State.Idle, ai.state);
 		Assert.Empty(Engine.exceptions);
 	}
 }

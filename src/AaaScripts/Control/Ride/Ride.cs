@@ -88,7 +88,7 @@ public class Ride : Controllable {
                 tmpSiS.lv = siS.lv;
                 tmpSiS.uiSlotIdx = siS.uiSlotIdx;
                 if(ActorStatic.Get(tmpSiS.datas, ActorData.Type.BtnIdx) != null) {
-                    ActorStatic.Get(tmpSiS.datas, ActorData.Type.BtnIdx).val = ActorStatic.Get(siS.datas, ActorData.Type.BtnIdx).val;
+                    ActorStatic.Get(tmpSiS.datas, ActorData.Type.BtnIdx).val = siS.GetBtnIdx();
                 }
                 s.thingSs[s.thingSs.IndexOf(siS)] = tmpSiS;
 
