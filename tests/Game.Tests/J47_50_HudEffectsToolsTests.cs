@@ -176,6 +176,12 @@ public class HudEffectsToolsTests
 		Skinned(body.transform, "torso", Color.blue);
 		body.AddComponent<SkinnedMeshCombiner>();
 		body.SetActive(true);
+		var body2 = Build.Go("body2", null, false);
+		body2.transform.position = new Vector3(1, 2, 3);
+		foreach (var part in new[] { "arm", "bare", "head" }) Skinned(body2.transform, part, Color.blue);
+		body2.transform.Find("bare").GetComponent<SkinnedMeshRenderer>().sharedMaterial = Mat();
+		body2.AddComponent<SkinnedMeshCombiner>();
+		body2.SetActive(true);
 
 		Application.dataPath = Directory.CreateTempSubdirectory().FullName;
 		var splat = Build.Go("splat", null, false).AddComponent<NewBehaviourScript>();
@@ -205,6 +211,10 @@ public class HudEffectsToolsTests
 		var atlas = (Texture2D)smr.sharedMaterial.mainTexture;
 		Assert.Equal(Color.red, atlas.GetPixel(0, 0));
 		Assert.Equal(Color.blue, atlas.GetPixel(4, 0));
+		var smr2 = body2.GetComponent<SkinnedMeshRenderer>();
+		var mesh2 = smr2.sharedMesh;
+		Near(body2.transform.position, (smr2.bones[0].localToWorldMatrix * mesh2.bindposes[0]).MultiplyPoint(mesh2.vertices[0]));
+		Assert.Equal(new[] { new Vector2(0, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0, 1) }, mesh2.uv.Skip(6));
 
 		var png = BigGustave.Png.Open(File.ReadAllBytes(Path.Combine(Application.dataPath, "splat_test.png")));
 		var px = new[] { png.GetPixel(0, 0), png.GetPixel(1, 0) };

@@ -25,6 +25,8 @@ namespace UnityEngine
 		{
 			name = ""; this.format = format; Reshape(width, height);
 		}
+		public static Texture2D whiteTexture { get; } = White();
+		static Texture2D White() { var t = new Texture2D(4, 4) { name = "UnityWhite" }; var px = new Color[16]; for (int i = 0; i < px.Length; i++) px[i] = Color.white; t.SetPixels(px); return t; }
 		void Reshape(int w, int h) { m_Width = Math.Max(1, w); m_Height = Math.Max(1, h); m_Pixels = new Color[m_Width * m_Height]; }
 		void CheckReadable() { if (!m_Readable) throw new InvalidOperationException("Texture '" + name + "' is not readable, the texture memory can not be accessed from scripts."); }
 		// 8-bit channels, as the formats store them

@@ -55,12 +55,14 @@ public class SkinnedMeshCombiner : MonoBehaviour
                 Texture2D texture = _graphic.material.mainTexture as Texture2D;
                 textures.Add(texture);
             }
+            else
+                textures.Add(Texture2D.whiteTexture);
             
             ci = new CombineInstance();
             ci.mesh = smr.sharedMesh; // This needs to be the skinnedMesh we want to combine
             meshIndices[m] = ci.mesh.vertexCount;
 
-            ci.transform = smr.transform.localToWorldMatrix;
+            ci.transform = transform.worldToLocalMatrix * smr.transform.localToWorldMatrix;
 
             combine.Add(ci);
             Destroy (smr.gameObject);
@@ -70,7 +72,7 @@ public class SkinnedMeshCombiner : MonoBehaviour
 
         for (int i = 0; i < bones.Count; i++)
         {
-            bindPoses[i] = bones[i].worldToLocalMatrix * transform.worldToLocalMatrix;
+            bindPoses[i] = bones[i].worldToLocalMatrix * transform.localToWorldMatrix;
         }
 
         SkinnedMeshRenderer smr1 = gameObject.AddComponent<SkinnedMeshRenderer>();
