@@ -424,6 +424,19 @@ public class WorldTests
 		Engine.Step();
 		Assert.True(crate == null);
 		returned();
+		var crate2 = Crate(Build.Go("crate2", null, false));
+		crate2.gameObject.SetActive(true);
+		crate2.OnHit(new DmgInfo { dmg = 60 });
+		Engine.Step();
+		var active = new System.Func<List<Transform>>(() => Enumerable.Range(0, debris.childCount).Select(debris.GetChild).Where(t => t.gameObject.activeSelf).ToList());
+		var first = active();
+		Engine.Run(1f);
+		crate2.OnHit(new DmgInfo { dmg = 50 });
+		Engine.Run(2.1f);
+		Assert.Equal(3, active().Except(first).Count());
+		Assert.Empty(active().Intersect(first));
+		Engine.Run(1f);
+		Assert.Empty(active());
 
 		var prefab = Build.Prefab("crateNet");
 		prefab.AddComponent<PhotonView>();

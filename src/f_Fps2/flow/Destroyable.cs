@@ -12,8 +12,6 @@ public class Destroyable : Actor, IDestroyable
     int lastDestroyedGoIdx;
     float destroySpan;
     float initHpR;
-    Transform[] trs = new Transform[3];
-    Rigidbody[] rgs = new Rigidbody[3];
     [SerializeField]
     StatS _hp;
     protected HitEffectCtrl hitEfCtrl;
@@ -27,6 +25,8 @@ public class Destroyable : Actor, IDestroyable
     }
     IEnumerator IEnum_burstDebris()
     {
+        Transform[] trs = new Transform[3];
+        Rigidbody[] rgs = new Rigidbody[3];
         for (int i = 0; i < 3; i++)
         {
             trs[i] = PoolManager.ins.GetObjectFromPool(p_debris, tr.position + Vector3.up, Quaternion.identity);
