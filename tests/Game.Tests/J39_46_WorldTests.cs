@@ -478,12 +478,17 @@ public class WorldTests
 		ptcP.AddComponent<Rigidbody>().isKinematic = true;
 		Build.Go("ptc", ptcP.transform).AddComponent<ParticleSystem>();
 		ptcP.AddComponent<SquirtParticle>();
-		var squirtGo = Kit.WorldGo("squirt", fire.transform.position + new Vector3(0, 0.3f, -2.5f), false);
-		var squirt = squirtGo.AddComponent<Squirt>();
-		Build.Set(squirt, "initPtc", Build.Go("initPtc", squirtGo.transform).AddComponent<ParticleSystem>());
-		Build.Set(squirt, "p_ptc", ptcP.transform);
-		squirtGo.SetActive(true);
-		squirt.Toggle(true);
+		Squirt NewSquirt(Vector3 pos)
+		{
+			var squirtGo = Kit.WorldGo("squirt", pos, false);
+			var s = squirtGo.AddComponent<Squirt>();
+			Build.Set(s, "initPtc", Build.Go("initPtc", squirtGo.transform).AddComponent<ParticleSystem>());
+			Build.Set(s, "p_ptc", ptcP.transform);
+			squirtGo.SetActive(true);
+			s.Toggle(true);
+			return s;
+		}
+		var squirt = NewSquirt(fire.transform.position + new Vector3(0, 0.3f, -2.5f));
 		Engine.Run(0.22f);
 		squirt.Toggle(false);
 		Engine.Run(0.08f);
@@ -502,6 +507,9 @@ public class WorldTests
 		Assert.Equal(0f, fire.lifTime);
 		Assert.Contains("extinguished", Engine.logs);
 		Assert.Same(pool.transform.FindChild("p_fire(Clone)"), fire.transform.parent);
+		var relit = pool.GetObjectFromPool(fire.transform, fire.transform.position, Quaternion.identity).GetComponent<Fire>();
+		Engine.Run(4.1f);
+		Assert.InRange(relit.lifTime, 15f, 17f);
 
 		var steam = Build.Go("steam", null, false).AddComponent<Steam>();
 		steam.ptcs = new[] { Build.Go("nozzle", steam.transform).AddComponent<ParticleSystem>() };

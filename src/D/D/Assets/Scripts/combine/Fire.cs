@@ -15,8 +15,10 @@ public class Fire : BaseBehavior<FullSerializerSerializer> {
     Transform tr;
 
     protected override void Awake() {
+        base.Awake();
         ptc = GetComponentInChildren<ParticleSystem> ();
         tr = transform;
+        initLifeTime = lifTime;
     }
 
     private void OnEnable() {
@@ -24,7 +26,7 @@ public class Fire : BaseBehavior<FullSerializerSerializer> {
     }
 
     IEnumerator IEnum_update() {
-        initLifeTime = lifTime;
+        lifTime = initLifeTime;
         yield return new WaitForSeconds (Random.Range (0f, 1f));
         ptc.Play ();
         while (lifTime > 0) {
