@@ -510,6 +510,10 @@ public class WorldTests
 		var relit = pool.GetObjectFromPool(fire.transform, fire.transform.position, Quaternion.identity).GetComponent<Fire>();
 		Engine.Run(4.1f);
 		Assert.InRange(relit.lifTime, 15f, 17f);
+		var squirt2 = NewSquirt(new Vector3(10, 1, 0));
+		Engine.Run(0.3f);
+		Assert.True(particle.gameObject.activeSelf);
+		Assert.InRange(Vector3.Distance(particle.position, squirt2.tr.position), 0f, 2f);
 
 		var steam = Build.Go("steam", null, false).AddComponent<Steam>();
 		steam.ptcs = new[] { Build.Go("nozzle", steam.transform).AddComponent<ParticleSystem>() };

@@ -22,7 +22,7 @@ public class SquirtParticle : MonoBehaviour {
 
     public void Init(Squirt _squirt) {
         //cache
-        if (squirt == null) {
+        if (squirt != _squirt) {
             squirt = _squirt;
             segCnt = squirt.pointsCnt - 1; 
             segCntRevert = 1f / segCnt;
