@@ -269,6 +269,13 @@ public class WorldTests
 		Engine.Run(1.5f, 0.03f);
 		Assert.Equal(10, other.hits.Single().dmg);
 		Assert.InRange(thrown.transform.position.y, -1f, 0.8f);
+		var pad = Kit.WorldTarget("pad", new Vector3(-6, 0, 1));
+		pad.transform.localScale = new Vector3(1, 0.1f, 4);
+		var dropped = pool.GetShot(throwP, new Vector3(-6, 6, 0), Quaternion.identity);
+		dropped.speed = 1f;
+		dropped.Init(new DmgInfo { dmg = 5, prefab = throwP, from = player });
+		Engine.Run(1.5f, 0.03f);
+		Assert.Equal(5, pad.hits.Single().dmg);
 		Assert.Single(enemy.hits);
 		Assert.Empty(Engine.exceptions);
 	}

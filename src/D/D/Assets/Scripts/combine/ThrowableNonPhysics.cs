@@ -29,7 +29,7 @@ public class ThrowableNonPhysics : Shot {
         if (t < life) {
             velocity += gravity * delT;
             tr.position += velocity*delT;
-            if (Physics.RaycastNonAlloc (oldPos, velocity, hits, speed*delT, lmask_attackable.value) > 0 ) {
+            if (Physics.RaycastNonAlloc (oldPos, velocity, hits, velocity.magnitude*delT, lmask_attackable.value) > 0 ) {
                 Transform h = hits[0].transform;
 
                 if (h.CompareTag(d.from.tag) == false || h.CompareTag("Hostile")) {
