@@ -229,7 +229,7 @@ public class HudEffectsToolsTests
 		Engine.Run(0.6f);
 		Assert.True(shield == null);
 		FxShield.Show(true, mech.transform, Vector3.zero, 1.5f, 2f);
-		Engine.Run(2f);
+		Engine.Run(1f);
 		Assert.False(Object.FindObjectOfType<FxShield>().GetComponent<Renderer>().enabled);
 		Assert.Empty(Engine.exceptions);
 	}

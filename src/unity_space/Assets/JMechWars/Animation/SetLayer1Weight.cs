@@ -24,7 +24,7 @@ public class SetLayer1Weight : StateMachineBehaviour
         if (t > 1)
             return;
 
-        t += Time.fixedDeltaTime * tDamp;
+        t += Time.deltaTime * tDamp;
 
         type = animator.GetInteger(AnimParam.type);
         if (type == 0)

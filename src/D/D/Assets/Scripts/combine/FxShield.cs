@@ -10,9 +10,10 @@ public class FxShield : MonoBehaviour {
 
     public static void Show(bool isLocal, Transform target, Vector3 offset, float duration, float size) {
         FxShield g = Instantiate (Resources.Load<FxShield> ("fxs/shield"));
-        if(isLocal)
+        if(isLocal) {
             g.GetComponent<Renderer>().enabled = false;
-        else{
+            Destroy (g.gameObject, duration);
+        } else{
             g.target = target;
             g.offset = offset;
             g.duration = duration;

@@ -42,7 +42,7 @@ public class Squirt : MonoBehaviour {
             } else {
                 Transform p_prev = points [i - 1];
                 p.rotation = Quaternion.Lerp (p.rotation, p_prev.rotation * Quaternion.Euler (gravityFactor, 0, 0), Time.deltaTime * 7f);
-                p.position = p_prev.position + p.forward;
+                p.position = p_prev.position + p.forward * segLength;
             }
         }
 

@@ -32,6 +32,6 @@ public class PlatformNet : MonoBehaviour
         latestCorrrectPos = Vector3.Lerp(startPos, endPod, t_);
 
 
-        tr.position = Vector3.SmoothDamp(tr.position, latestCorrrectPos, ref refPos, deltaT * 10);
+        tr.position = Vector3.SmoothDamp(tr.position, latestCorrrectPos, ref refPos, deltaT * 10, Mathf.Infinity, deltaT);
     }
 }
