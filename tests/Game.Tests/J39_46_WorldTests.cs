@@ -281,6 +281,13 @@ public class WorldTests
 		Engine.Run(1.5f, 0.03f);
 		Assert.Equal(10, other.hits.Single().dmg);
 		Assert.InRange(thrown.transform.position.y, -1f, 0.8f);
+		var pad = Kit.WorldTarget("pad", new Vector3(-6, 0, 1));
+		pad.transform.localScale = new Vector3(1, 0.1f, 4);
+		var dropped = pool.GetShot(throwP, new Vector3(-6, 6, 0), Quaternion.identity);
+		dropped.speed = 1f;
+		dropped.Init(new DmgInfo { dmg = 5, prefab = throwP, from = player });
+		Engine.Run(1.5f, 0.03f);
+		Assert.Equal(5, pad.hits.Single().dmg);
 		Assert.Single(enemy.hits);
 		Assert.Empty(Engine.exceptions);
 	}
@@ -436,6 +443,19 @@ public class WorldTests
 		Engine.Step();
 		Assert.True(crate == null);
 		returned();
+		var crate2 = Crate(Build.Go("crate2", null, false));
+		crate2.gameObject.SetActive(true);
+		crate2.OnHit(new DmgInfo { dmg = 60 });
+		Engine.Step();
+		var active = new System.Func<List<Transform>>(() => Enumerable.Range(0, debris.childCount).Select(debris.GetChild).Where(t => t.gameObject.activeSelf).ToList());
+		var first = active();
+		Engine.Run(1f);
+		crate2.OnHit(new DmgInfo { dmg = 50 });
+		Engine.Run(2.1f);
+		Assert.Equal(3, active().Except(first).Count());
+		Assert.Empty(active().Intersect(first));
+		Engine.Run(1f);
+		Assert.Empty(active());
 
 		var prefab = Build.Prefab("crateNet");
 		prefab.AddComponent<PhotonView>();
@@ -477,12 +497,17 @@ public class WorldTests
 		ptcP.AddComponent<Rigidbody>().isKinematic = true;
 		Build.Go("ptc", ptcP.transform).AddComponent<ParticleSystem>();
 		ptcP.AddComponent<SquirtParticle>();
-		var squirtGo = Kit.WorldGo("squirt", fire.transform.position + new Vector3(0, 0.3f, -2.5f), false);
-		var squirt = squirtGo.AddComponent<Squirt>();
-		Build.Set(squirt, "initPtc", Build.Go("initPtc", squirtGo.transform).AddComponent<ParticleSystem>());
-		Build.Set(squirt, "p_ptc", ptcP.transform);
-		squirtGo.SetActive(true);
-		squirt.Toggle(true);
+		Squirt NewSquirt(Vector3 pos)
+		{
+			var squirtGo = Kit.WorldGo("squirt", pos, false);
+			var s = squirtGo.AddComponent<Squirt>();
+			Build.Set(s, "initPtc", Build.Go("initPtc", squirtGo.transform).AddComponent<ParticleSystem>());
+			Build.Set(s, "p_ptc", ptcP.transform);
+			squirtGo.SetActive(true);
+			s.Toggle(true);
+			return s;
+		}
+		var squirt = NewSquirt(fire.transform.position + new Vector3(0, 0.3f, -2.5f));
 		Engine.Run(0.22f);
 		squirt.Toggle(false);
 		Engine.Run(0.08f);
@@ -501,6 +526,13 @@ public class WorldTests
 		Assert.Equal(0f, fire.lifTime);
 		Assert.Contains("extinguished", Engine.logs);
 		Assert.Same(pool.transform.FindChild("p_fire(Clone)"), fire.transform.parent);
+		var relit = pool.GetObjectFromPool(fire.transform, fire.transform.position, Quaternion.identity).GetComponent<Fire>();
+		Engine.Run(4.1f);
+		Assert.InRange(relit.lifTime, 15f, 17f);
+		var squirt2 = NewSquirt(new Vector3(10, 1, 0));
+		Engine.Run(0.3f);
+		Assert.True(particle.gameObject.activeSelf);
+		Assert.InRange(Vector3.Distance(particle.position, squirt2.tr.position), 0f, 2f);
 
 		var steam = Build.Go("steam", null, false).AddComponent<Steam>();
 		steam.ptcs = new[] { Build.Go("nozzle", steam.transform).AddComponent<ParticleSystem>() };
