@@ -1048,7 +1048,7 @@ public class PawnHuman : Pawn {
     }
     #endregion
     #region LTDescr callbacks
-    void lz(float t) {hitAngX = ACurveManager.ins.zozzz.Evaluate(t) * 10f;}
-    void ma(float t) {hitAngX = ACurveManager.ins.zozzz.Evaluate(t) * 25f;}
+    void UpdateHitAngX_blocked(float t) {hitAngX = ACurveManager.ins.zozzz.Evaluate(t) * 10f;}
+    void UpdateHitAngX_hit(float t) {hitAngX = ACurveManager.ins.zozzz.Evaluate(t) * 25f;}
     #endregion
 }
