@@ -132,7 +132,7 @@ public class PawnHuman : Pawn {
         uiMarkCtrl = GetComponent<UiMarkController>();
         capsuleCol = GetComponent<CapsuleCollider>();
     }
-    float t4;
+    float t_swimToggle;
     protected override void Start() {
         if (!PhotonNetwork.inRoom) { return; }
         isLocal = IsLocal();
@@ -366,16 +366,16 @@ public class PawnHuman : Pawn {
         anim.SetFloat(AnimParam.posY, posY);
         // 그에 따라 수영 여부 결정
         float headAboveSurface = 0f;
-        t4 += Time.fixedDeltaTime;
+        t_swimToggle += Time.fixedDeltaTime;
         if (water) {
             headAboveSurface = tr.position.y + 1.6f - water.surfacePosY;
-            if (isOnSwim && posY < -0.1f && headAboveSurface > 0.2f && t4 > 0.5f) {
+            if (isOnSwim && posY < -0.1f && headAboveSurface > 0.2f && t_swimToggle > 0.5f) {
                 isOnSwim = false;
-                t4 = 0f;
+                t_swimToggle = 0f;
             }
-            else if (!isOnSwim && posY > 0f && headAboveSurface < 0.5f && t4 > 0.5f) {
+            else if (!isOnSwim && posY > 0f && headAboveSurface < 0.5f && t_swimToggle > 0.5f) {
                 isOnSwim = true;
-                t4 = 0f;
+                t_swimToggle = 0f;
             }
         } else if (isOnSwim) {
             isOnSwim = false;
