@@ -870,7 +870,7 @@ public class PawnHuman : Pawn {
                 rgs[i].isKinematic = true;
                 rgs[i].GetComponent<Collider>().isTrigger = true;
                 if (rgs[i].GetComponent<ActorHitBox>() == null) {
-                    var c = rgs[i].gameObject.AddComponent<ActorHitBox>();
+                    rgs[i].gameObject.AddComponent<ActorHitBox>();
                 }
             }
         }
@@ -927,8 +927,7 @@ public class PawnHuman : Pawn {
             }
             hp.c -= _dmg;
             body.OnHit();
-            var forceMag = _force.magnitude;
-            if (forceMag > 50) {
+            if (_force.magnitude > 50) {
                 StartCoroutine("IEnum_knockBack", new DmgInfo { force = _force });
             }
             if (hp.c > 0f) {
