@@ -84,7 +84,7 @@ public class PawnHumanAi : BaseBehavior<FullSerializerSerializer>
                             var targetDir = (target.tr.position - tr.position).normalized;
                             var targetDir2 = human.tr.InverseTransformDirection(targetDir);
                             var look = new Vector2(targetDir2.x, targetDir2.y);
-                            human.ApplyInput(move, new Vector2(look.x, look.y), Time.deltaTime);
+                            human.ApplyInput(move, look, Time.deltaTime);
                         }
                         else
                             human.ApplyInput(move, Vector2.zero, Time.deltaTime);
@@ -96,7 +96,7 @@ public class PawnHumanAi : BaseBehavior<FullSerializerSerializer>
                             var targetDir = (target.tr.position - tr.position).normalized;
                             var targetDir2 = human.spine.InverseTransformDirection(targetDir);
                             var look = new Vector2(targetDir2.x, targetDir2.y);
-                            human.ApplyInput(move, new Vector2(look.x, look.y), Time.deltaTime);
+                            human.ApplyInput(move, look, Time.deltaTime);
                         }
                         else
                             human.ApplyInput(move, Vector2.zero, Time.deltaTime);
@@ -137,7 +137,7 @@ public class PawnHumanAi : BaseBehavior<FullSerializerSerializer>
             var targetDir = (target.tr.position - tr.position).normalized;
             var targetDir2 = human.tr.InverseTransformDirection(targetDir);
             var look = new Vector2(targetDir2.x, targetDir2.y);
-            human.ApplyInput(move, new Vector2(look.x, look.y), Time.deltaTime);
+            human.ApplyInput(move, look, Time.deltaTime);
         }
         else
             human.ApplyInput(move, Vector2.zero, Time.deltaTime);
