@@ -782,8 +782,8 @@ public class PawnSimple2D : Pawn {
         BuffType buffType = (BuffType)_buffType;
         BuffR buffR = BuffManager.ins.buffRs[buffType];
         //변수만 비우고 이 개체가 모든 기능 담당
-        Buff buffS = (Buff)buffR.buff.Clone();
-        buffS.Apply(_from, this, buffR, _buffLv);
+        Buff buff = (Buff)buffR.buff.Clone();
+        buff.Apply(_from, this, buffR, _buffLv);
     }
 
     [PunRPC]
@@ -888,8 +888,8 @@ public class PawnSimple2D : Pawn {
     void Rpc_throwMain(int _idx, Vector3 _pos, Quaternion _rot, float _dmg, Vector3 _force, float _speed, float _gFactor) {
         //샷이 발사됨
         Shot sP = shotPs[_idx];
-        Shot s = PoolManager.ins.GetShot(sP, _pos, _rot);
-        s.Init(new DmgInfo() { prefab=sP, from = this, dmg = _dmg, force = _force, speed = _speed, gFactor = _gFactor });
+        Shot shot = PoolManager.ins.GetShot(sP, _pos, _rot);
+        shot.Init(new DmgInfo() { prefab=sP, from = this, dmg = _dmg, force = _force, speed = _speed, gFactor = _gFactor });
         
     }
 
