@@ -195,7 +195,7 @@ public class PawnSimple2D : Pawn {
                     Buff bf = BuffManager.ins.buffRs[buffType].buff;
 
                     if(effectOnLaunch) {
-                        effectOnLaunch = (SpriteEffect)GameObject.Instantiate(effectOnLaunch);
+                        effectOnLaunch = GameObject.Instantiate(effectOnLaunch);
                         JMethod.AttachTo(effectOnLaunch.gameObject, _pawn.launchPoint, Vector3.zero, Vector3.zero, Vector3.one);
                     }
                 }
@@ -312,7 +312,7 @@ public class PawnSimple2D : Pawn {
                     Buff bf = BuffManager.ins.buffRs[buffType].buff;
 
                     if(effectOnLaunch) {
-                        effectOnLaunch = (SpriteEffect)GameObject.Instantiate(effectOnLaunch);
+                        effectOnLaunch = GameObject.Instantiate(effectOnLaunch);
                         JMethod.AttachTo(effectOnLaunch.gameObject, _pawn.tr, new Vector3(0, 0.8f, 0), Vector3.zero, Vector3.one);
                     }
                 }
