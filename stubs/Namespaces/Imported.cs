@@ -4,6 +4,6 @@ namespace Anima2D { internal class NamespaceMarker { } }
 namespace AdvancedInspector { internal class NamespaceMarker { } }
 namespace EasyButtons { internal class NamespaceMarker { } }
 namespace SimplePeopleAnimationVol1 { internal class NamespaceMarker { } }
-namespace MiniJSON_json { internal class NamespaceMarker { } }
+namespace MiniJSON { internal class NamespaceMarker { } }
 namespace FullSerializer { internal class NamespaceMarker { } }
 namespace RootMotion.Demos { internal class NamespaceMarker { } }

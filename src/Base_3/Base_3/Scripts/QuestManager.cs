@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using FullInspector;
-using MiniJSON_json;
+using MiniJSON;
 using Newtonsoft.Json;
 using UnityEngine.UI;
 using System;
