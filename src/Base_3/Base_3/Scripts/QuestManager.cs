@@ -350,7 +350,7 @@ public class QuestManager : BaseBehavior<FullInspector.FullSerializerSerializer>
 
 
 	#region Send To : 퀘스트 물건을 들고가서 주고 끝.
-	public void StartCheckQuestSendTo( Quest _quest, QuestStep.SendTo _talkTo, Interactable _targetItr, Pawn _Pawn ) {
+	public void StartCheckQuestSendTo( Quest _quest, QuestStep.SendTo _sendTo, Interactable _targetItr, Pawn _Pawn ) {
 		var pawn = _Pawn;
 
 		uiMarkCtrl_objective.tr.position = _targetItr.actor.tr.position + Vector3.up * _targetItr.GetComponent<UiMarkController>().markOffsetY;
@@ -359,7 +359,7 @@ public class QuestManager : BaseBehavior<FullInspector.FullSerializerSerializer>
 		var interaction = new Interaction.Talk();
 		interaction.interactable = _targetItr;
 		interaction.overridedTitle = new Data( "퀘스트 대화..(돌려주기)", "퀘스트 대화.." );
-		interaction.dials = _talkTo.dials;
+		interaction.dials = _sendTo.dials;
 		interaction.actOnCoplete = delegate {
 			if( pawn.s.questSs[0].stepIdx < pawn.s.questSs[0].p.steps.Count -1 ) {
 
