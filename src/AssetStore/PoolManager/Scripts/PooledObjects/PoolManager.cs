@@ -74,21 +74,21 @@ public class PoolManager : MonoBehaviour
             }
             else
             {
-                Transform tParent = Instantiate(prefabTr.gameObject, pos, rot).transform;
-                tParent.name = prefabTr.name;
-                tParent.SetParent(tr.FindChild(prefabTr.name));
-                return tParent;
+                Transform instance = Instantiate(prefabTr.gameObject, pos, rot).transform;
+                instance.name = prefabTr.name;
+                instance.SetParent(tr.FindChild(prefabTr.name));
+                return instance;
             }
         }
         else
         {
             Transform poolParent = new GameObject(prefabTr.name).transform;
             poolParent.SetParent(tr);
-            Transform tParent = Instantiate(prefabTr.gameObject, pos, rot).transform;
-            tParent.name = prefabTr.name;
-            tParent.SetParent(tr.FindChild(prefabTr.name));
+            Transform instance = Instantiate(prefabTr.gameObject, pos, rot).transform;
+            instance.name = prefabTr.name;
+            instance.SetParent(tr.FindChild(prefabTr.name));
             pools.Add(prefabTr.name, new Queue<Transform>());
-            return tParent;
+            return instance;
 
         }
     }
