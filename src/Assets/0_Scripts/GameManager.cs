@@ -43,9 +43,9 @@ public class GameManager : MonoBehaviour
             if (oldStageGo)
                 Destroy(oldStageGo.gameObject);
 
-            GameObject aGo = Resources.Load<GameObject>(Stage.ins.path + "_stageGo");
-            if (aGo != null)
-                Instantiate(aGo);
+            GameObject stageGo = Resources.Load<GameObject>(Stage.ins.path + "_stageGo");
+            if (stageGo != null)
+                Instantiate(stageGo);
         }
         else
         {
