@@ -6,8 +6,7 @@ public static class SlotItemStatic
 {
 	public static SlotItemS Duplicate(this SlotItemS _slotItemS)
 	{
-		SlotItemS s = (SlotItemS)_slotItemS.Clone();
-		return s;
+		return (SlotItemS)_slotItemS.Clone();
 	}
 
 	public static void LinkPrefab(this List<SlotItemS> _slotItemSs, Controllable _owner)

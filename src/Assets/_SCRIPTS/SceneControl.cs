@@ -153,8 +153,7 @@ public class SceneControl : BaseBehavior<FullSerializerSerializer>
 		//Change Scene Area
 		if (stage != null) {
 			App.ins = FindObjectOfType<App> ();
-			Stage.AdInfo.AdOnStart adOnStart = stage.adInfo.adOnStart;
-			switch(adOnStart) {
+			switch(stage.adInfo.adOnStart) {
 			case Stage.AdInfo.AdOnStart.GoogleInterstisial:
 				App.ins.ShowInterstisials ();
 				break;
@@ -166,8 +165,7 @@ public class SceneControl : BaseBehavior<FullSerializerSerializer>
 				break;
 			}
 
-			Stage.AdInfo.BannerMode bannerMode = stage.adInfo.bannerMode;
-			switch (bannerMode) {
+			switch (stage.adInfo.bannerMode) {
 			case Stage.AdInfo.BannerMode.Always:
 				App.ins.ToggleBanner (true);
 				break;
@@ -246,8 +244,7 @@ public class SceneControl : BaseBehavior<FullSerializerSerializer>
 		while (idx < _jLangDatas.Count) {
 			t = 0f;
 			cr_txtStroy.SetAlpha (0f);
-			string str0 = JLang.ToStr (_jLangDatas [idx]);
-			r.txt_stroy.text = str0;
+			r.txt_stroy.text = JLang.ToStr (_jLangDatas [idx]);
 			while (t < 1f) {
 				t += Time.deltaTime;
 				cr_txtStroy.SetAlpha (t);

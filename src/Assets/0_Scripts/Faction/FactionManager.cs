@@ -22,8 +22,7 @@ public class FactionManager : FullInspector.BaseBehavior<FullInspector.FullSeria
 
     public FactionInfo GetFactionInfo(Faction _faction)
     {
-        var info = factionInfos.Find(x => x.faction == _faction);
-        return info;
+        return factionInfos.Find(x => x.faction == _faction);
     }
 
     public bool IsEnemy(Controllable a, Controllable b)

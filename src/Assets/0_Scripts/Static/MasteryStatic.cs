@@ -4,8 +4,6 @@ public static class MasteryStatic
 {
     public static MasteryInfo GetInfo(this Mastery _mastery)
     {
-        var info = MasteryManager.ins.masteries.Find(x => x.mastery == _mastery);
-
-        return info;
+        return MasteryManager.ins.masteries.Find(x => x.mastery == _mastery);
     }
 }

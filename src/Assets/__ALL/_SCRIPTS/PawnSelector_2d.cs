@@ -72,8 +72,7 @@ public class PawnSelector_2d : MonoBehaviour
 				RaycastHit2D hit = Physics2D.CircleCast (Camera.main.ScreenToWorldPoint (Input.mousePosition), 0.5f, Vector2.zero, 1000f, 1 << 12);
 				if (hit.collider != null) {
 					
-					PawnSimple2D selectedPawn = hit.collider.GetComponent<PawnSimple2D> ();
-					UpdatePawnDetailUi (selectedPawn);
+					UpdatePawnDetailUi (hit.collider.GetComponent<PawnSimple2D> ());
 				}
 			}
 		}
@@ -114,8 +113,7 @@ public class PawnSelector_2d : MonoBehaviour
 			PawnSimple2D ins = Instantiate (pawns [i]);
 			int stage = i / 5;
 			int cellPos = i % 5;
-			Transform tr = ins.transform;
-			tr.SetParent (r.pawnsRoot);
+			ins.transform.SetParent (r.pawnsRoot);
 			ins.transform.localPosition = 
 				new Vector3 (
 					startPos.x + cellPos * xyDistance.x,
