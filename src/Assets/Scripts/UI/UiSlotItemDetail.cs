@@ -56,7 +56,7 @@ public class UiSlotItemDetail : MonoBehaviour
         }
         else
         {
-            r.txt_grade.text = JLang.ToStr( SlotItemManagerStatic.GetInfo( ((Thing)(object)p).grade ).name );
+            r.txt_grade.text = JLang.ToStr( SlotItemManagerStatic.GetInfo( ((Thing)p).grade ).name );
         }
 
         // 설명.
@@ -151,7 +151,7 @@ public class UiSlotItemDetail : MonoBehaviour
         switch ( _type )
         {
             case UiPlayer.Type.Invetory:
-                switch ( ((Thing)(object)p).type )
+                switch ( ((Thing)p).type )
                 {
                     case Thing.Type.Hand:
                         ToggleBtns( false, false, false, false, false, false, false, false );
