@@ -77,7 +77,7 @@ public class UiShortCutBtn : MonoBehaviour
 		if (coolTime != null)
 		{
 			coolTime.m = coolTime.r.i;
-			coolTimeModiR = 1 / (float)coolTime.m;
+			coolTimeModiR = 1 / coolTime.m;
 		}
 		img_coolTime.gameObject.SetActive(coolTime != null);
 
