@@ -88,5 +88,5 @@ public class Destroyable : Actor, IDestroyable
     public void OnBlock(DmgInfo _d)
     {
     }
+    #endregion
 }
-#endregion
